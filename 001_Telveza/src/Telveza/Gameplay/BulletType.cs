@@ -1,0 +1,11 @@
+namespace Telveza.Gameplay
+{
+    /// <summary>
+    /// Bullet kinds available in gameplay.
+    /// </summary>
+    public enum BulletType
+    {
+        NormalBullet,
+        FungusBullet,
+    }
+}
