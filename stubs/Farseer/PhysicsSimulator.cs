@@ -1,0 +1,1 @@
+namespace FarseerGames.FarseerPhysics { public class PhysicsSimulator { } }

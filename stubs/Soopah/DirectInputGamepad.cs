@@ -1,0 +1,1 @@
+namespace Soopah.Xna.Input { public class DirectInputGamepad { } }
