@@ -84,7 +84,6 @@ namespace LevelEditor
         /// </summary>
         private void InitializeComponent()
         {
-            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(EditorForm));
             this.menuStrip1 = new System.Windows.Forms.MenuStrip();
             this.fileToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.newToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -643,7 +642,6 @@ namespace LevelEditor
             // 
             this.navButton.AutoSize = false;
             this.navButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.None;
-            this.navButton.Image = ((System.Drawing.Image)(resources.GetObject("navButton.Image")));
             this.navButton.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.navButton.Name = "navButton";
             this.navButton.Size = new System.Drawing.Size(32, 32);

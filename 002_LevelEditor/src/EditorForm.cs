@@ -112,7 +112,6 @@ namespace LevelEditor
             drawPanel.MouseUp += new MouseEventHandler(drawPanel_MouseUp);
             drawPanel.MouseEnter += new EventHandler(drawPanel_MouseEnter);
             drawPanel.MouseLeave += new EventHandler(drawPanel_MouseLeave);
-            drawPanel.MouseMove += new MouseEventHandler(drawPanel_MouseMove);
             drawPanel.Click += new EventHandler(drawPanel_Click);
 
             cutToolStripMenuItem.Click += new EventHandler(cutToolStripMenuItem_Click);
@@ -148,6 +147,7 @@ namespace LevelEditor
         private void InitializeTelveza()
         {
             ApplicationMgr.Instance.Initialize(device, content, drawPanel.Width, drawPanel.Height, true, 16.666666f);
+            ApplicationMgr.Instance.LoadScriptAssembly("ForgottenSky.dll");
             ApplicationMgr.Instance.LoadUpdaters();
             ApplicationMgr.Instance.LoadContent();
         }
@@ -911,7 +911,7 @@ namespace LevelEditor
         {
             System.Runtime.Serialization.Formatters.Binary.BinaryFormatter formatter =
                     new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-            System.IO.Stream stream = System.IO.File.OpenWrite(savePath);
+            System.IO.Stream stream = System.IO.File.Create(savePath);
             formatter.Serialize(stream, level);
             stream.Close();
             Simulator.Reset();
@@ -1037,10 +1037,7 @@ namespace LevelEditor
                     return;
                 }
                 level.GetLayer(layerListBox.SelectedItem as string).Name = dialog.InputText;
-                int index = layerListBox.SelectedIndex;
-                layerListBox.Items.Insert(index, dialog.InputText);
-                layerListBox.Items.Remove(layerListBox.SelectedItem);
-                layerListBox.SelectedIndex = index;
+                layerListBox.Items[layerListBox.SelectedIndex] = dialog.InputText;
             }
         }
 

@@ -1,6 +1,5 @@
 // Replacement of the Farseer Physics members this project calls, written for this project:
 // bodies, the body factory, controllers and joints.
-using System;
 using Microsoft.Xna.Framework;
 using FarseerGames.FarseerPhysics.Dynamics.Joints;
 using FarseerGames.FarseerPhysics.Mathematics;

@@ -15,6 +15,9 @@ using Microsoft.Xna.Framework.Graphics;
 
 using FarseerGames.FarseerPhysics.Dynamics;
 using FarseerGames.FarseerPhysics.Collisions;
+using FarseerGames.FarseerPhysics.Enums;
+
+using Dir = Telveza.Gameplay.Dir4;
 
 #endregion
 

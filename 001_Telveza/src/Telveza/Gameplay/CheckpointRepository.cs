@@ -161,6 +161,7 @@ namespace Telveza.Gameplay {
 		private void SaveOut() {
 
 			if (dirty) {
+				Directory.CreateDirectory("Checkpoints/");
 				for (int i = 0; i < savedGames.Count; i++) {
 					FileStream checkpointFile = new FileStream("Checkpoints/checkpoint" + i, FileMode.Create);
 					checkpointFile.Write(savedGames[i], 0, savedGames[i].Length);

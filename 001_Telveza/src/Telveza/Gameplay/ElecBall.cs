@@ -8,7 +8,6 @@ using Telveza.Utilities;
 using Microsoft.Xna.Framework;
 using Telveza.Application;
 using FarseerGames.FarseerPhysics.Dynamics;
-using Telveza.Level;
 using FarseerGames.FarseerPhysics.Collisions;
 using FarseerGames.FarseerPhysics.Enums;
 using Microsoft.Xna.Framework.Content;

@@ -1,8 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Telveza.Visual;
-using Telveza.Data;
-using Telveza.Particles;
 
 namespace Telveza.Gameplay
 {

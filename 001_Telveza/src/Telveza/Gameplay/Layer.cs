@@ -44,6 +44,20 @@ namespace Telveza.Gameplay
 
         public static int NUM_PHYSICS_ITERS = 4;
 
+        /// <summary>
+        /// Collision categories by role: the world, non-solid effects, the player, enemies and
+        /// props.
+        /// </summary>
+        public static class Categories
+        {
+            public const CollisionCategories Scenery = CollisionCategories.Cat1;
+            public const CollisionCategories Env1 = CollisionCategories.Cat2;
+            public const CollisionCategories Player = CollisionCategories.Cat3;
+            public const CollisionCategories Enemies = CollisionCategories.Cat4;
+            public const CollisionCategories Neutral = CollisionCategories.Cat5;
+            public const CollisionCategories PlaceableBlockade = CollisionCategories.Cat5;
+        }
+
         #region Initialization/Deconstruction
 
         /// <summary>
@@ -104,7 +118,7 @@ namespace Telveza.Gameplay
             //Restore each entity
             for(int i = 0; i < entityTypes.Count; ++i)
             {
-                Entity entity = (Entity)ApplicationMgr.Instance.Instantiate(entityTypes[i]);
+                Entity entity = (Entity)ApplicationMgr.Instance.Instantiate(entityTypes[i], null);
                 allEntities.Add(entity);
                 entity.LayerID = allEntities.Count - 1;
                 
@@ -144,7 +158,7 @@ namespace Telveza.Gameplay
                 //Grab each entity's name
                 if (!(allEntities[i] is Brush))
                 {
-                    allEntities[i].Name = info.GetString("entity" + allEntities[i].LayerID + "_name");
+                    allEntities[i].Name = info.GetString(prefix + "entity" + allEntities[i].LayerID + "_name");
                 }
                 //Create the entity
                 allEntities[i].Create(this);
@@ -199,7 +213,7 @@ namespace Telveza.Gameplay
             {
                 entity.SaveState(info, prefix + "entity" + entity.LayerID + "_");
                 if (entity.Name == null) entity.Name = "Unnamed";
-                info.AddValue("entity" + entity.LayerID + "_name", entity.Name);
+                info.AddValue(prefix + "entity" + entity.LayerID + "_name", entity.Name);
             }
         }
 

@@ -13,6 +13,7 @@ using Microsoft.Xna.Framework.Graphics;
 using FarseerGames.FarseerPhysics;
 using FarseerGames.FarseerPhysics.Collisions;
 using FarseerGames.FarseerPhysics.Dynamics;
+using FarseerGames.FarseerPhysics.Enums;
 
 #endregion
 

@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Graphics;
 
 using Telveza.Utilities;
 using Telveza.Visual;
-using Telveza.Levels;
 using Telveza.Application;
 using Telveza.Audio;
 
@@ -17,9 +16,6 @@ using FarseerGames.FarseerPhysics.Collisions;
 using FarseerGames.FarseerPhysics.Enums;
 
 using Simulation = FarseerGames.FarseerPhysics.PhysicsSimulator;
-
-
-using Direction = Telveza.Utilities.Dir4;
 
 
 namespace Telveza.Gameplay

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using Telveza.Visual;
-using Telveza.AI;
 using Telveza.Utilities;
 using Telveza.Application;
 

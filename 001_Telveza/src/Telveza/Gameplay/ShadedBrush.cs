@@ -2,9 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using Telveza.Application;
-using Telveza.Input;
-using Telveza.Levels;
-using Telveza.Physics;
 using Telveza.Utilities;
 using Telveza.Visual;
 

@@ -9,6 +9,7 @@ using Telveza.Utilities;
 using Telveza.Application;
 using Telveza.Audio;
 using FarseerGames.FarseerPhysics.Collisions;
+using FarseerGames.FarseerPhysics.Enums;
 
 namespace Telveza.Gameplay
 {

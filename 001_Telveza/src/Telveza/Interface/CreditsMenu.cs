@@ -2,7 +2,7 @@ using Telveza.Application;
 
 namespace Telveza.Interface
 {
-	internal class CreditsMenu : MenuPerspective
+	public class CreditsMenu : MenuPerspective
     {
         private float percent_scrolled;
         private Microsoft.Xna.Framework.Graphics.Texture2D credits1, credits2, credits3, credits4;
@@ -33,7 +33,8 @@ namespace Telveza.Interface
 
         public override void Update(float dt)
         {
-            base.Update(dt);
+            // No base.Update: the credits hold no items, and stepping through none would divide by
+            // zero.
             // The offset comes from progress rather than being counted up; at the end 4000 pixels
             // have scrolled, which takes the last image (placed at 3072) past the top.
             yscroll = (int)(4000f * percent_scrolled);

@@ -24,6 +24,7 @@ namespace Telveza.Interface
         private Renderer renderer;
 
         private Level level; //The level geometry and objects
+        private byte[] levelData; //The data the level was loaded from
 
         private bool calledOnDeath; //Whether we've called the player on death or not
 
@@ -58,7 +59,7 @@ namespace Telveza.Interface
         /// Loads a new level into the game perspective
         /// </summary>
         /// <param name="name">The name of the level to load</param>
-        public void LoadLevel(string name, bool createCheckpoint)
+        public void LoadLevel(string name, bool createCheckpoint = true)
         {
             byte[] data = ApplicationMgr.Instance.LoadContent<byte[]>(@"Levels\" + name);
             LoadLevel(data, createCheckpoint);
@@ -74,6 +75,8 @@ namespace Telveza.Interface
             {
                 level.Unload();
             }
+
+            levelData = data;
 
             //Create a binary formatter with a binary buffer
             MemoryStream stream = new MemoryStream(data);
@@ -191,6 +194,11 @@ namespace Telveza.Interface
         /// The game's current level. May be null.
         /// </summary>
         public Level Level { get { return level; } }
+
+        /// <summary>
+        /// The data the current level was loaded from, to play it again from the start.
+        /// </summary>
+        public byte[] LevelData { get { return levelData; } }
 
         /// <summary>
         /// The game's current camera.

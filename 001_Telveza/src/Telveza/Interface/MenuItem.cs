@@ -89,7 +89,7 @@ namespace Telveza.Interface
             this.rotation = 0;
         }
 
-        public TextMenuItem(string text, SpriteFont font, Rectangle location, Color unselectedColor, Color hoverColor, float scale, float rotation) : base(location) {
+        public TextMenuItem(string text, SpriteFont font, Rectangle location, Color unselectedColor, Color hoverColor, float scale, float rotation = 0) : base(location) {
             this.text = text;
             this.font = font;
             this.unselectedColor = unselectedColor;

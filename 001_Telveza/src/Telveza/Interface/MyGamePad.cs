@@ -120,21 +120,21 @@ namespace Telveza.Interface
 
             // Default controls
 
-            controls.AddAttackButton("" + (int)Buttons.A);
+            controls.AddAttackButton("" + (int)Buttons.CROSS);
 
             // Buttons are stored as the decimal text of their Buttons enum value, which
             // CheckForPress parses back to an index.
-            controls.AddJumpButton("" + (int)Buttons.B);
-            controls.AddJumpButton("" + (int)Buttons.RightTrigger);
+            controls.AddJumpButton("" + (int)Buttons.CIRCLE);
+            controls.AddJumpButton("" + (int)Buttons.R2);
 
-            controls.AddRopeButton("" + (int)Buttons.X);
-            controls.AddRopeButton("" + (int)Buttons.LeftTrigger);
+            controls.AddRopeButton("" + (int)Buttons.SQUARE);
+            controls.AddRopeButton("" + (int)Buttons.L2);
 
             // Right shoulder is bound to rotate left and left shoulder to rotate right.
-            controls.AddRotateLeftButton("" + (int)Buttons.RightShoulder);
-            controls.AddRotateRightButton("" + (int)Buttons.LeftShoulder);
+            controls.AddRotateLeftButton("" + (int)Buttons.R1);
+            controls.AddRotateRightButton("" + (int)Buttons.L1);
 
-            controls.AddPauseButton("" + (int)Buttons.Start);
+            controls.AddPauseButton("" + (int)Buttons.START);
 
         }
 

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using Telveza.Gameplay;
-using Telveza.Gameplay.Emitters;
 using FarseerGames.FarseerPhysics.Collisions;
 using Soopah.Xna.Input;
 using Microsoft.Xna.Framework.Input;

@@ -159,7 +159,7 @@ namespace Telveza.Visual
             additiveMode = additive;
         }
 
-        public void DrawSprite(Texture2D texture, Rectangle rect, Color color, Resolution resolution, bool additive)
+        public void DrawSprite(Texture2D texture, Rectangle rect, Color color, Resolution resolution, bool additive = false)
         {
             SetAdditiveMode(additive);
 
@@ -231,7 +231,7 @@ namespace Telveza.Visual
             sprite.Draw(spriteBatch, position, color, 0f, Vector2.Zero, scale, SpriteEffects.None, 0f, frame);
         }
 
-        public void DrawSprite(AnimatedSprite sprite, Vector2 position, Color color, float rotation, Vector2 origin, float scale, SpriteEffects effects, float depth, int frame, Camera camera, float parallax, bool additive)
+        public void DrawSprite(AnimatedSprite sprite, Vector2 position, Color color, float rotation, Vector2 origin, float scale, SpriteEffects effects, float depth, int frame, Camera camera, float parallax, bool additive = false)
         {
             SetAdditiveMode(additive);
 
@@ -241,7 +241,7 @@ namespace Telveza.Visual
             sprite.Draw(spriteBatch, position, color, rotation, origin, scale, effects, depth, frame);
         }
 
-        public void DrawSprite(AnimatedSprite sprite, Vector2 position, Color color, float rotation, Vector2 origin, Vector2 scale, SpriteEffects effects, float depth, int frame, Camera camera, float parallax, bool additive)
+        public void DrawSprite(AnimatedSprite sprite, Vector2 position, Color color, float rotation, Vector2 origin, Vector2 scale, SpriteEffects effects, float depth, int frame, Camera camera, float parallax, bool additive = false)
         {
             SetAdditiveMode(additive);
 
@@ -266,7 +266,7 @@ namespace Telveza.Visual
             spriteBatch.Draw(texture, r, Color.White);
         }
 
-        public void DrawText(string text, SpriteFont font, Vector2 position, bool center, Color tint, bool additive)
+        public void DrawText(string text, SpriteFont font, Vector2 position, bool center, Color tint, bool additive = false)
         {
             SetAdditiveMode(additive);
             // Centring subtracts half the measured string, so the position marks the text's

@@ -24,7 +24,7 @@ namespace Telveza.Visual
         public ScreenShot(string file)
         {
             // The cast yields null if the file loads into a texture type other than Texture2D.
-            texture = Texture.FromFile(ApplicationMgr.Instance.Graphics, file) as Texture2D;
+            texture = Microsoft.Xna.Framework.Graphics.Texture.FromFile(ApplicationMgr.Instance.Graphics, file) as Texture2D;
             screenshotTaken = true;
         }
 

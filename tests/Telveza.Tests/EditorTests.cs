@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Windows.Forms;
+using LevelEditor;
+using Microsoft.Xna.Framework;
+using Telveza.Gameplay;
+using Xunit;
+
+namespace Telveza.Tests
+{
+    /// <summary>
+    /// Drives the level editor's form through its own handlers, for the jobs that open no window
+    /// of their own. Needs a display (xvfb-run) and the editor's data next to the test assembly.
+    /// </summary>
+    public class EditorTests
+    {
+        private readonly EditorForm form = new EditorForm();
+
+        private T Field<T>(string name)
+        {
+            return (T)typeof(EditorForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+        }
+
+        private void Call(string name, params object[] args)
+        {
+            typeof(EditorForm).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, args);
+        }
+
+        private void PlaceBrush(string type, string name)
+        {
+            Field<ComboBox>("brushTypeBox").SelectedItem = type;
+            Field<ListBox>("brushBox").SelectedItem = name;
+            Call("brushBox_SelectedIndexChanged", null, EventArgs.Empty);
+
+            MouseEventArgs click = new MouseEventArgs(MouseButtons.Left, 1, 100, 100, 0);
+            Call("drawPanel_MouseDown", null, click);
+            Call("drawPanel_MouseUp", null, click);
+        }
+
+        [Fact]
+        public void SavedLevelOpensWithLayersBrushesEntitiesAndScript()
+        {
+            Level level = Field<Level>("level");
+            level.Layers.Add(new Layer("Sky"));
+            PlaceBrush("Solid", "Metal");
+            level.Layers[0].AddEntity(new Waypoint { Name = "Top", Position = new Vector2(100, -50) });
+            level.Script = Script.Load("ForgottenSky.Tutorial");
+
+            // A larger file already at the path must not leave bytes behind the saved level.
+            string path = Path.GetTempFileName();
+            File.WriteAllBytes(path, new byte[1 << 20]);
+            typeof(EditorForm).GetField("savePath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, path);
+            Call("SaveLevel");
+
+            using (FileStream stream = File.OpenRead(path))
+            {
+                Level opened = (Level)new BinaryFormatter().Deserialize(stream);
+
+                Assert.Equal(stream.Length, stream.Position);
+                Assert.Equal(new[] { "Gameplay", "Sky" }, opened.Layers.Select(l => l.Name));
+                Assert.Equal(level.Layers[0].Brushes.Single().Position, opened.Layers[0].Brushes.Single().Position);
+                Assert.Equal(new Vector2(100, -50), opened.Layers[0].GetEntity("Top").Position);
+                Assert.Equal("ForgottenSky.Tutorial", opened.Script.GetType().FullName);
+            }
+        }
+
+        [Fact]
+        public void CopyThenPasteGivesRenamedCopiesOnTheActiveLayer()
+        {
+            Level level = Field<Level>("level");
+            Waypoint original = new Waypoint { Name = "Top", Position = new Vector2(100, -50) };
+            level.Layers[0].AddEntity(original);
+            Field<List<Entity>>("selectedItems").Add(original);
+            Call("copyToolStripMenuItem_Click", null, EventArgs.Empty);
+
+            level.Layers.Add(new Layer("Sky"));
+            ListBox layers = Field<ListBox>("layerListBox");
+            layers.Items.Add("Sky");
+            layers.SelectedIndex = 1;
+            Call("pasteToolStripMenuItem_Click", null, EventArgs.Empty);
+
+            Entity copy = level.Layers[1].GetEntity("Top Copy");
+            Assert.NotSame(original, copy);
+            Assert.Equal(original.Position, copy.Position);
+            Assert.Same(original, level.Layers[0].NonBrushEntities.Single());
+        }
+
+        [Fact]
+        public void BrushPlacedOverAnotherReplacesIt()
+        {
+            PlaceBrush("Solid", "Metal");
+            PlaceBrush("Hazard", "Spikes");
+
+            Assert.True(Field<Level>("level").Layers[0].Brushes.Single().Deadly);
+        }
+    }
+}
