@@ -683,8 +683,9 @@ namespace Telveza.Interface
             if (capturingInput && capturingDelay >0)
             {
                 // capmeth returns true once the device has recorded a new binding. Only then are
-                // the displayed keys refreshed and saved.
-                bool done = capmeth();
+                // the displayed keys refreshed and saved. The Enter that chose the row is not
+                // taken as the new binding while it is still held.
+                bool done = !Keyboard.GetState().IsKeyDown(Keys.Enter) && capmeth();
                 if (done)
                 {
                     capturingInput = false;
