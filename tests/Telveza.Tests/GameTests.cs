@@ -28,6 +28,7 @@ namespace Telveza.Tests
         {
             Environment.CurrentDirectory = TestEngine.Folder;
             Keyboard.HeldKeys.Clear();
+            Mouse.X = Mouse.Y = 0;
             Mouse.LeftButton = ButtonState.Released;
             // A fresh process: nothing is shut down yet.
             Set(typeof(ApplicationMgr), ApplicationMgr.Instance, "shuttingDown", false);
