@@ -82,7 +82,7 @@ namespace Telveza.Tests
         /// <summary>Moves the mouse over the item with this text, and clicks it when asked.</summary>
         public void Point(string text, bool click = true)
         {
-            Rectangle r = MenuItems.Last(i => TextOf(i) == text).Location;
+            Rectangle r = MenuItems.First(i => TextOf(i) == text).Location;
             // Hover follows mouse movement only, so it leaves the last spot first.
             Mouse.X = Mouse.Y = 0;
             Frames(1);

@@ -151,7 +151,7 @@ namespace Telveza.Tests
             game.Press(Keys.Escape);
             game.Point("Main Menu");
             game.Point("Load Game");
-            game.Point("Checkpoint");
+            game.Point("Checkpoint"); // the newest, listed first
             Assert.IsType<GamePerspective>(game.Screen);
             Assert.NotNull(game.Player);
         }
