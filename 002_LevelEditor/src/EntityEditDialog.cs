@@ -75,17 +75,7 @@ namespace LevelEditor
                 else if (property.PropertyType == typeof(Color))
                 {
                     Color color = (Color)value;
-                    Button button = new Button { BackColor = System.Drawing.Color.FromArgb(color.R, color.G, color.B) };
-                    button.Click += delegate
-                    {
-                        ColorDialog dialog = new ColorDialog();
-                        dialog.Color = button.BackColor;
-
-                        if (dialog.ShowDialog() == DialogResult.OK)
-                        {
-                            button.BackColor = dialog.Color;
-                        }
-                    };
+                    Button button = CreateColorButton(color);
                     values[property] = () => new Color(button.BackColor.R, button.BackColor.G, button.BackColor.B, color.A);
                     editor = button;
                 }
@@ -112,6 +102,25 @@ namespace LevelEditor
             AcceptButton = okButton;
             CancelButton = cancelButton;
             ClientSize = new Size(282, y + 41);
+        }
+
+        /// <summary>
+        /// A button showing the colour, which picks another through a ColorDialog when clicked.
+        /// </summary>
+        internal static Button CreateColorButton(Color color)
+        {
+            Button button = new Button { BackColor = System.Drawing.Color.FromArgb(color.R, color.G, color.B) };
+            button.Click += delegate
+            {
+                ColorDialog dialog = new ColorDialog();
+                dialog.Color = button.BackColor;
+
+                if (dialog.ShowDialog() == DialogResult.OK)
+                {
+                    button.BackColor = dialog.Color;
+                }
+            };
+            return button;
         }
 
         private void okButton_Click(object sender, EventArgs e)

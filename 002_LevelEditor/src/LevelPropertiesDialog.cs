@@ -51,9 +51,9 @@ namespace LevelEditor
             musicBox = new ComboBox { Location = new Point(112, 39), Size = new Size(210, 21), Text = level.Music };
             musicBox.Items.AddRange(AudioMgr.Instance.MusicTracks);
 
-            colorButton = new Button { Location = new Point(112, 66), Size = new Size(28, 23) };
-            colorButton.BackColor = System.Drawing.Color.FromArgb(level.BGColor.R, level.BGColor.G, level.BGColor.B);
-            colorButton.Click += new EventHandler(colorButton_Click);
+            colorButton = EntityEditDialog.CreateColorButton(level.BGColor);
+            colorButton.Location = new Point(112, 66);
+            colorButton.Size = new Size(28, 23);
 
             Button okButton = new Button { Text = "OK", DialogResult = DialogResult.OK, Location = new Point(166, 94) };
             Button cancelButton = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new Point(247, 94) };
@@ -64,17 +64,6 @@ namespace LevelEditor
             Controls.AddRange(new Control[] { scriptBox, musicBox, colorButton, okButton, cancelButton });
             AcceptButton = okButton;
             CancelButton = cancelButton;
-        }
-
-        private void colorButton_Click(object sender, EventArgs e)
-        {
-            ColorDialog dialog = new ColorDialog();
-            dialog.Color = colorButton.BackColor;
-
-            if (dialog.ShowDialog() == DialogResult.OK)
-            {
-                colorButton.BackColor = dialog.Color;
-            }
         }
 
         /// <summary>
