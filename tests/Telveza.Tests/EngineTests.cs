@@ -1,9 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using Microsoft.Xna.Framework;
 using Telveza.Gameplay;
+using Telveza.Interface;
 using Telveza.Utilities;
 using Xunit;
 
@@ -66,6 +68,15 @@ namespace Telveza.Tests
             Assert.Equal("Gameplay", loaded.Layers.Single().Name);
             Assert.Equal(Contents(level.Layers[0]), Contents(loaded.Layers[0]));
             Assert.Same(loaded.Layers[0].GetEntity("Player"), loaded.Player);
+        }
+
+        [Fact]
+        public void LevelDataHoldingAnotherTypeIsRefused()
+        {
+            MemoryStream stream = new MemoryStream();
+            new BinaryFormatter().Serialize(stream, new Version(1, 2));
+
+            Assert.Throws<SerializationException>(() => new GamePerspective().LoadLevel(stream.ToArray(), false));
         }
 
         [Fact]

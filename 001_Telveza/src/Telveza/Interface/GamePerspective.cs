@@ -8,6 +8,7 @@ using Telveza.Audio;
 using Telveza.Visual;
 using Telveza.Gameplay;
 using Telveza.Application;
+using Telveza.Utilities;
 
 namespace Telveza.Interface
 {
@@ -82,6 +83,7 @@ namespace Telveza.Interface
             MemoryStream stream = new MemoryStream(data);
             stream.Position = 0;
             BinaryFormatter format = new BinaryFormatter();
+            format.Binder = new LevelBinder();
             level = (Level)format.Deserialize(stream);
 
             //Set up camera
