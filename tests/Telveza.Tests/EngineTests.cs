@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
+using FarseerGames.FarseerPhysics.Enums;
 using Microsoft.Xna.Framework;
 using Telveza.Gameplay;
 using Telveza.Interface;
@@ -109,6 +110,59 @@ namespace Telveza.Tests
             Assert.True(crate.IsAlive);
             Assert.InRange(crate.Position.Y, -50f, -46f);
             Assert.InRange(crate.Position.X, 20f, 28f);
+        }
+
+        [Fact]
+        public void RayTraceThroughTheBrushTreeFindsTheNearestBrushPastTheSplit()
+        {
+            // 40 brushes in a row make the tree split the x axis at 848.7, through the brush at
+            // 864, which goes to both sides. The one above it at 880 lies past the split only.
+            Level level = new Level();
+            Layer layer = new Layer("Gameplay");
+            level.Layers.Add(layer);
+            foreach (Vector2 position in Enumerable.Range(0, 40).Select(i => new Vector2(48 * i, 0)).Concat(new[] { new Vector2(880, -60) }))
+            {
+                Brush brush = new Brush(@"Images\br_metal", 48, 48, 0, 0, 1, Brush.CollisionType.Rectangle, true, 1);
+                brush.Position = position;
+                layer.AddEntity(brush);
+            }
+            Layer loaded = SaveAndLoad(level).Layers[0];
+
+            // Down from left of the split: it crosses the split, then meets the upper brush first.
+            Entity hit;
+            float t;
+            Assert.True(loaded.Intersect(new Vector2(845, -200), new Vector2(0.15f, 1), CollisionCategories.All, 1000, out hit, out t));
+            Assert.Equal(new Vector2(880, -60), hit.Position);
+            Assert.Equal(116f, t, 3);
+        }
+
+        [Fact]
+        public void ExplosionOnAWallSurfaceStillReachesEntitiesInTheOpen()
+        {
+            Crate crate = new Crate { Name = "Box", Position = new Vector2(0, -48) };
+            Level level = BuildLevel(crate);
+            level.Update(null, 1 / 60f);
+
+            // On the top face of the floor, as where a rocket hits it.
+            Explosion.Explode(null, level.Layers[0], new Vector2(40, -24), 200, 1000);
+
+            Assert.False(crate.IsAlive);
+        }
+
+        [Fact]
+        public void PlatformSpawnedOnItsOnlyWaypointStaysThere()
+        {
+            Level level = new Level();
+            Layer layer = new Layer("Gameplay");
+            level.Layers.Add(layer);
+            MovingPlatform platform = new MovingPlatform { Name = "Lift", Position = new Vector2(300, 0) };
+            layer.AddEntity(platform);
+            platform.JobQueue.AddLast(new MoveJob(new Vector2(300, 0)));
+
+            for (int i = 0; i < 60; i++)
+                level.Update(null, 1 / 60f);
+
+            Assert.Equal(new Vector2(300, 0), platform.Position);
         }
 
         [Fact]

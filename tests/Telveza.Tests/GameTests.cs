@@ -29,7 +29,7 @@ namespace Telveza.Tests
             Environment.CurrentDirectory = TestEngine.Folder;
             Keyboard.HeldKeys.Clear();
             Mouse.X = Mouse.Y = 0;
-            Mouse.LeftButton = ButtonState.Released;
+            Mouse.LeftButton = Mouse.RightButton = ButtonState.Released;
             // A fresh process: nothing is shut down yet.
             Set(typeof(ApplicationMgr), ApplicationMgr.Instance, "shuttingDown", false);
             Game.Initialize();
@@ -151,6 +151,17 @@ namespace Telveza.Tests
             game.Point("Defaults");
             Assert.Equal(new object[] { "Space", "X" }, ApplicationMgr.Instance.PlayerControl.InputDevice.Controls.listJump.ToArray());
             Assert.DoesNotContain("<Button>K</Button>", File.ReadAllText("Config/KeypadControls.xml"));
+
+            // A key pressed while a mouse button is held binds the key alone. Defaults go back
+            // before the check, so a wrong binding is not left for the other tests.
+            game.Point("Attack", false);
+            game.Press(Keys.Enter);
+            Mouse.RightButton = ButtonState.Pressed;
+            game.Press(Keys.Q);
+            Mouse.RightButton = ButtonState.Released;
+            object bound = ApplicationMgr.Instance.PlayerControl.InputDevice.Controls.listAttack.Cast<object>().Last();
+            game.Point("Defaults");
+            Assert.Equal("Q", bound);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using Telveza.Gameplay;
 using Xunit;
 
@@ -105,6 +106,45 @@ namespace Telveza.Tests
             Run(1 / 60f);
 
             Assert.False(player.IsAlive);
+        }
+
+        [Fact]
+        public void PlayerSteeringInTheAirAfterJumpingOffACrateLeavesTheCrateAlone()
+        {
+            Player player = new Player();
+            for (int x = -96; x <= 96; x += 48)
+                AddBrush(x, 0, 0);
+            Crate crate = Add(new Crate(), 0, -48);
+            Add(player, 0, -90);
+            Run(0.5f);
+            float crateX = crate.Position.X;
+
+            try
+            {
+                Keyboard.HeldKeys.Add(Keys.Space);
+                Run(0.2f);
+                Keyboard.HeldKeys.Add(Keys.D);
+                Run(0.2f);
+            }
+            finally
+            {
+                Keyboard.HeldKeys.Clear();
+            }
+
+            Assert.True(player.Position.Y < -100);
+            Assert.InRange(crate.Position.X - crateX, -0.5f, 0.5f);
+        }
+
+        [Fact]
+        public void RopeLeftConnectionIsItsAttachPointOnTheAnchor()
+        {
+            Brush left = AddBrush(-96, -200, 1);
+            Brush right = AddBrush(96, -200, 1);
+            Rope rope = new Rope(left, new Vector2(24, 0), right, new Vector2(-24, 0));
+            layer.AddEntity(rope);
+
+            Assert.Equal(new Vector2(-72, -200), rope.LeftConnection);
+            Assert.Equal(new Vector2(72, -200), rope.RightConnection);
         }
 
         [Fact]

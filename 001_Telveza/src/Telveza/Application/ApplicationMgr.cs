@@ -175,8 +175,9 @@ namespace Telveza.Application
                         }
                     }
 
-                    // The matching type needs a public parameterless constructor.
-                    if(found)
+                    // The matching type needs a public parameterless constructor; an abstract
+                    // one is passed over for its concrete subclass.
+                    if(found && !type.IsAbstract)
                     {
                         // We've got a type that implements IStartup, so 
                         // let's use it! First, get our constructor

@@ -200,9 +200,9 @@ namespace Telveza.Gameplay
         }
         
         /// <summary>
-        /// Tests the child holding the ray start first. The far child is tested only if nothing was
-        /// hit on the near side, the ray heads toward the split, and it reaches the split within
-        /// maxT.
+        /// Tests the child holding the ray start first. The far child is tested only if the ray
+        /// heads toward the split, reaches it within maxT, and hit nothing on the near side before
+        /// reaching it; a brush straddling the split can be hit beyond it, so the nearer hit wins.
         /// </summary>
         private bool Intersect(BrushTreeElement element, Vector2 pos, Vector2 dir, CollisionCategories categories, float maxT, out Brush intersected, out float tValue)
         {
@@ -236,17 +236,25 @@ namespace Telveza.Gameplay
                 bool ignoreRightSide = (deltaPosition == 0.0f) || (Math.Sign(currentPosition - node.split) == Math.Sign(deltaPosition));
                 // Parametric distance to the split. For example, start 100, split 150, dir 10
                 // gives t = 5, which is skipped when maxT is less than 5.
-                ignoreRightSide |= ((node.split - currentPosition) / deltaPosition) > maxT;
+                float splitT = (node.split - currentPosition) / deltaPosition;
+                ignoreRightSide |= splitT > maxT;
 
-                if (!ignoreRightSide && intersected == null)
+                if (!ignoreRightSide && (intersected == null || tValue > splitT))
                 {
+                    Brush farBrush;
+                    float farT;
                     if (currentPosition < node.split)
                     {
-                        Intersect(node.rightChild, pos, dir, categories, maxT, out intersected, out tValue);
+                        Intersect(node.rightChild, pos, dir, categories, maxT, out farBrush, out farT);
                     }
                     else
                     {
-                        Intersect(node.leftChild, pos, dir, categories, maxT, out intersected, out tValue);
+                        Intersect(node.leftChild, pos, dir, categories, maxT, out farBrush, out farT);
+                    }
+                    if (farT < tValue)
+                    {
+                        intersected = farBrush;
+                        tValue = farT;
                     }
                 }
 

@@ -47,6 +47,7 @@ namespace Telveza.Gameplay {
 		public void NewLevelLoaded() {
 			drawFrames = 0;
 			AddCheckpoint(false);
+			ProcessCheckpointRequest();
 			SaveOut();
 		}
 
@@ -65,14 +66,14 @@ namespace Telveza.Gameplay {
 			checkpoint.LoadLevel(savedGames[gameIndex], false);
 
 			if (gameIndex != SaveGameCount -1) {
-				// move that one to the end
+				// move that one to the end, keeping the others in age order
 				byte[] temp = savedGames[gameIndex];
-				savedGames[gameIndex] = savedGames[savedGames.Count - 1];
-				savedGames[savedGames.Count - 1] = temp;
+				savedGames.RemoveAt(gameIndex);
+				savedGames.Add(temp);
 
 				ScreenShot temp2 = screenShots[gameIndex];
-				screenShots[gameIndex] = screenShots[savedGames.Count - 1];
-				screenShots[savedGames.Count - 1] = temp2;
+				screenShots.RemoveAt(gameIndex);
+				screenShots.Add(temp2);
 
 				dirty = true;
 				SaveOut();

@@ -200,7 +200,11 @@ namespace Telveza.Gameplay
                 onGround = true;
             }
             else
+            {
                 onGround = false;
+                // Off the ground there is no platform to push back against.
+                fcntrl.platform = null;
+            }
 
             //Handle Geometric Friction
             if (onGround)

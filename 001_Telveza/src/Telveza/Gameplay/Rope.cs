@@ -136,9 +136,8 @@ namespace Telveza.Gameplay
                 // Clamped at zero so a joint target never goes negative.
                 joints[i].TargetDistance = Math.Max(joints[i].TargetDistance - ROPE_SPEED * f, 0);
             }
-            // length tracks the total of the inner joint targets but ignores f, so it can drift
-            // from the joints whenever f is not 1.
-            length -= ROPE_SPEED * ROPE_LINKS;
+            // length follows the inner joint targets, scaled by f as they are.
+            length -= ROPE_SPEED * f * ROPE_LINKS;
             length = (float)Math.Max(length, 0);
         }
 
@@ -156,7 +155,7 @@ namespace Telveza.Gameplay
                 // Player.MAX_ROPE_LENGTH.
                 joints[i].TargetDistance = (float)Math.Min(joints[i].TargetDistance + ROPE_SPEED * f, Player.MAX_ROPE_LENGTH / ROPE_LINKS);
             }
-            length += ROPE_SPEED * ROPE_LINKS;
+            length += ROPE_SPEED * f * ROPE_LINKS;
             length = (float)Math.Min(length, Player.MAX_ROPE_LENGTH);
         }
 
@@ -412,9 +411,9 @@ namespace Telveza.Gameplay
                 if (leftEntity != null && joints[0] != null && (leftEntity as IRopeable).RopeAnchor != null)
                 {
                     if (leftEntity is Brush)
-                        return leftEntity.Position + joints[0].Anchor1;
+                        return leftEntity.Position + joints[0].Anchor2;
                     else
-                        return (leftEntity as IRopeable).RopeAnchor.GetWorldPosition(joints[0].Anchor1);
+                        return (leftEntity as IRopeable).RopeAnchor.GetWorldPosition(joints[0].Anchor2);
                 }
                 else
                     return bodies[0].Position;

@@ -38,8 +38,8 @@ namespace Telveza.Gameplay
                 if (p.gogogo)
                 {
                     Vector2 force = p.dest - p.b.Position;
-                    // If the body is exactly at dest, this normalizes a zero vector.
-                    if (normalize) force.Normalize();
+                    // A body exactly at dest gets no pull, since a zero vector has no direction.
+                    if (normalize && force != Vector2.Zero) force.Normalize();
                     p.b.ApplyForce((p.k * force) - (p.d * p.b.LinearVelocity));
                 }
             }

@@ -304,8 +304,8 @@ namespace Telveza.Interface
 
         /// <summary>
         /// Reports one current input as a binding string, or "" when nothing is down. Right beats
-        /// middle, which beats left mouse, because later checks overwrite earlier ones. Only the
-        /// first pressed key is taken.
+        /// middle, which beats left mouse, because later checks overwrite earlier ones, and the
+        /// first pressed key beats them all.
         /// </summary>
         private string CheckForPress()
         {
@@ -329,7 +329,7 @@ namespace Telveza.Interface
             Keys[] pressedKeys = newState.GetPressedKeys();
             foreach (Keys key in pressedKeys)
             {
-                returnString += key;
+                returnString = key.ToString();
                 break;
             }
 

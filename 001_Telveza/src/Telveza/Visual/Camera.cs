@@ -31,7 +31,7 @@ namespace Telveza.Visual
         /// <returns>True if the square is visible to the camera, false otherwise</returns>
         public bool IsVisible(Vector2 origin, Vector2 size)
         {
-            Resolution res = resolution;
+            Resolution res = resolution.VirtualResolution;
             float left = Position.X - res.ScreenWidth / (2.0f * Zoom);
             float right = Position.X + res.ScreenWidth / (2.0f * Zoom);
             float bottom = Position.Y - res.ScreenHeight / (2.0f * Zoom);

@@ -30,7 +30,7 @@ namespace Telveza.Visual
                     c = new Color((byte)0, (byte)0, (byte)0, (byte)0);
 
                 // Rotated half-diagonal offsets; at rot 0 both equal size, giving corners at pos
-                // plus or minus (size, size).
+                // plus or minus (size, size). The corner (size, size) turns to (yr, xr).
                 float xr = ((float)Math.Cos(particles[i].rot) + (float)Math.Sin(particles[i].rot)) * particles[i].size;
                 float yr = ((float)Math.Cos(particles[i].rot) - (float)Math.Sin(particles[i].rot)) * particles[i].size;
 
@@ -38,11 +38,11 @@ namespace Telveza.Visual
                 vertices[6 * i + 0].TextureCoordinate = new Vector2(0.0f, 0.0f);
                 vertices[6 * i + 0].Color = c;
 
-                vertices[6 * i + 1].Position = ZZero(camera.VirtualToScreen(particles[i].pos + new Vector2(xr, yr), parallax));
+                vertices[6 * i + 1].Position = ZZero(camera.VirtualToScreen(particles[i].pos + new Vector2(yr, xr), parallax));
                 vertices[6 * i + 1].TextureCoordinate = new Vector2(1.0f, 0.0f);
                 vertices[6 * i + 1].Color = c;
 
-                vertices[6 * i + 2].Position = ZZero(camera.VirtualToScreen(particles[i].pos + new Vector2(-xr, -yr), parallax));
+                vertices[6 * i + 2].Position = ZZero(camera.VirtualToScreen(particles[i].pos + new Vector2(-yr, -xr), parallax));
                 vertices[6 * i + 2].TextureCoordinate = new Vector2(0.0f, 1.0f);
                 vertices[6 * i + 2].Color = c;
 

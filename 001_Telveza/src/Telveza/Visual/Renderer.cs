@@ -35,6 +35,11 @@ namespace Telveza.Visual
         private List<Shader> shadersToRemove = new List<Shader>();
 
         private bool additiveMode;
+        /// <summary>
+        /// The transform the current layer was begun with, kept for the Begin that a blend mode
+        /// switch makes.
+        /// </summary>
+        private Matrix layerMatrix;
 
         /// <summary>
         /// Filled by PendScreenshot and drained by TakeScreenShots, so one request captures exactly
@@ -67,6 +72,7 @@ namespace Telveza.Visual
             // Every layer starts in alpha blend, so SetAdditiveMode compares against the mode
             // actually begun.
             additiveMode = false;
+            layerMatrix = Matrix.Identity;
             spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState);
         }
 
@@ -80,6 +86,7 @@ namespace Telveza.Visual
             if (postProcess)
                 RenderToTexture();
             additiveMode = false;
+            layerMatrix = matrix;
             spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState, matrix);
         }
 
@@ -129,6 +136,9 @@ namespace Telveza.Visual
         /// </summary>
         public void OnResetDevice(object sender, EventArgs args)
         {
+            // A reset can come without a lost event first, so the old targets are let go here too.
+            if (spriteBatch != null)
+                OnLostDevice(sender, args);
             spriteBatch = new SpriteBatch(device);
             postProcessTexture = new ResolveTexture2D(device, device.PresentationParameters.BackBufferWidth, device.PresentationParameters.BackBufferHeight, 1, SurfaceFormat.Color);
         }
@@ -152,9 +162,9 @@ namespace Telveza.Visual
             spriteBatch.End();
 
             if (additive == true)
-                spriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+                spriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Deferred, SaveStateMode.SaveState, layerMatrix);
             else
-                spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+                spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState, layerMatrix);
 
             additiveMode = additive;
         }
@@ -270,8 +280,7 @@ namespace Telveza.Visual
         {
             SetAdditiveMode(additive);
             // Centring subtracts half the measured string, so the position marks the text's
-            // middle; with scale above 1 the text is no longer centred, because the offset is not
-            // scaled.
+            // middle.
             if (center)
                 position -= font.MeasureString(text) / 2f;
             spriteBatch.DrawString(font, text, position, tint);
@@ -281,7 +290,7 @@ namespace Telveza.Visual
         {
             SetAdditiveMode(additive);
             if (center)
-                position -= font.MeasureString(text) / 2f;
+                position -= font.MeasureString(text) * scale / 2f;
             spriteBatch.DrawString(font, text, position, tint, rotation, Vector2.Zero, scale, SpriteEffects.None, 0f);
         }
 

@@ -47,7 +47,7 @@ namespace Telveza.Visual
                 int i2 = i + 1;
                 // Clamps the outer control points at the ends, so the curve still passes through
                 // the end links.
-                int i3 = Math.Min(i + 1, v.Length - 1);
+                int i3 = Math.Min(i + 2, v.Length - 1);
 
                 // Don't use neighboring points on broken points:
                 if (!connected[i0]) i0 = i1;
