@@ -178,7 +178,7 @@ namespace Telveza.Gameplay
 			if (life < 60)
 				tint = new Color(
 					Vector4.Lerp(tint.ToVector4(),
-					             new Vector4((float) tint.R, (float) tint.G, (float) tint.B, 0),
+					             new Vector4(tint.R / 255f, tint.G / 255f, tint.B / 255f, 0),
 					             (60 - life) / 60f));
 			
 			renderer.DrawSprite (sprite, position, tint, rotation,
