@@ -68,8 +68,9 @@ namespace Telveza.Gameplay
 			public void Update()
 			{
 				currentMS += ApplicationMgr.Instance.DT;
-                // With totalMS zero the ratio is not finite, so the camera position is undefined.
-                Camera.Position = Vector2.Lerp(start, end, currentMS / totalMS);
+                // The ratio is held at one, so the last update leaves the camera on the end point.
+                // With totalMS and the elapsed time both zero it is not a number.
+                Camera.Position = Vector2.Lerp(start, end, System.Math.Min(currentMS / totalMS, 1));
 			}
 
 			public float AmountComplete
