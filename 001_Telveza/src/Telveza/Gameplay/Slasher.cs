@@ -292,7 +292,7 @@ namespace Telveza.Gameplay
 
         public override void Draw(Renderer renderer, Camera camera, float parallax, Color tint)
         {
-            renderer.DrawSprite(sprite, this.position, tint, this.rotation, sprite.Origin, 1, ccw? SpriteEffects.FlipVertically: SpriteEffects.None, 0, 0, camera, parallax, false);
+            renderer.DrawSprite(sprite, this.position, new Color(color.ToVector4() * tint.ToVector4()), this.rotation, sprite.Origin, 1, ccw? SpriteEffects.FlipVertically: SpriteEffects.None, 0, 0, camera, parallax, false);
         }
 
 		public Body AttackableBody { get { return this.body; } }
