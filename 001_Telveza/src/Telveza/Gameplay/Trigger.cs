@@ -62,8 +62,8 @@ namespace Telveza.Gameplay
             if (ApplicationMgr.Instance.EditorMode)
                 renderer.DrawSprite(plainSprite, position, spotcolor,
                     rotation, plainSprite.Origin,
-                    new Vector2((float)(width / plainSprite.Width),
-                                (float)(height / plainSprite.Height)),
+                    new Vector2((float)width / plainSprite.Width,
+                                (float)height / plainSprite.Height),
                     SpriteEffects.None, 0, 0, camera, parallax, false);
         }
 
