@@ -146,6 +146,12 @@ namespace Telveza.Gameplay
             position = (Vector2)info.GetValue(prefix + "position", typeof(Vector2));
             tveloc = (Vector2)info.GetValue(prefix + "velocity", typeof(Vector2));
             cooldown = (int)info.GetValue(prefix + "cooldown", typeof(int));
+            // Checkpoints saved before the type was kept lack it; those load as normal bullets.
+            try
+            {
+                bframe = info.GetInt32(prefix + "bframe");
+            }
+            catch (System.Exception) { }
 
             // The parent is looked up by layer ID, so it must already be in the layer when this
             // state loads.
@@ -157,6 +163,7 @@ namespace Telveza.Gameplay
             info.AddValue(prefix + "position", body.Position);
             info.AddValue(prefix + "velocity", body.LinearVelocity);
             info.AddValue(prefix + "cooldown", cooldown);
+            info.AddValue(prefix + "bframe", bframe);
 
             // Requires a non-null parent to save.
             info.AddValue(prefix + "parentID", parent.LayerID);
