@@ -501,16 +501,16 @@ namespace Telveza.Interface
 
                 leftLabel.HoverColor = Color.DarkGray;
                 leftLabel.UnselectedColor = Color.DarkGray;
-                leftLabel.Enabled = true;
+                leftLabel.Enabled = false;
                 upLabel.HoverColor = Color.DarkGray;
                 upLabel.UnselectedColor = Color.DarkGray;
-                leftLabel.Enabled = true;
+                upLabel.Enabled = false;
                 rightLabel.HoverColor = Color.DarkGray;
                 rightLabel.UnselectedColor = Color.DarkGray;
-                rightLabel.Enabled = true;
+                rightLabel.Enabled = false;
                 downLabel.HoverColor = Color.DarkGray;
                 downLabel.UnselectedColor = Color.DarkGray;
-                downLabel.Enabled = true;
+                downLabel.Enabled = false;
             }
             else
             {
@@ -526,7 +526,7 @@ namespace Telveza.Interface
                 leftLabel.Enabled = true;
                 upLabel.HoverColor = Color.Orange;
                 upLabel.UnselectedColor = Color.White;
-                leftLabel.Enabled = true;
+                upLabel.Enabled = true;
                 rightLabel.HoverColor = Color.Orange;
                 rightLabel.UnselectedColor = Color.White;
                 rightLabel.Enabled = true;
