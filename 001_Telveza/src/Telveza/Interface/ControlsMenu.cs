@@ -699,16 +699,17 @@ namespace Telveza.Interface
             }
             // Resetting every label's hover colour clears the Aqua highlight that
             // CaptureKey_Selected put on the label being captured. This runs on every frame in
-            // which no capture is active.
+            // which no capture is active; rows greyed by UpdateAllKeys are disabled and keep
+            // their grey.
             attackLabel.HoverColor = Color.Orange;
             ropeLabel.HoverColor = Color.Orange;
             jumpLabel.HoverColor = Color.Orange;
-            leftLabel.HoverColor = Color.Orange;
-            upLabel.HoverColor = Color.Orange;
-            downLabel.HoverColor = Color.Orange;
-            rightLabel.HoverColor = Color.Orange;
-            rotateLeftLabel.HoverColor = Color.Orange;
-            rotateRightLabel.HoverColor = Color.Orange;
+            if (leftLabel.Enabled) leftLabel.HoverColor = Color.Orange;
+            if (upLabel.Enabled) upLabel.HoverColor = Color.Orange;
+            if (downLabel.Enabled) downLabel.HoverColor = Color.Orange;
+            if (rightLabel.Enabled) rightLabel.HoverColor = Color.Orange;
+            if (rotateLeftLabel.Enabled) rotateLeftLabel.HoverColor = Color.Orange;
+            if (rotateRightLabel.Enabled) rotateRightLabel.HoverColor = Color.Orange;
             pauseLabel.HoverColor = Color.Orange;
             capturingDelay = 0;
             capturingInput = false;
