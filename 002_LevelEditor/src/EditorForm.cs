@@ -888,11 +888,14 @@ namespace LevelEditor
 
             if (result == System.Windows.Forms.DialogResult.OK)
             {
-                System.IO.FileStream stream = System.IO.File.OpenRead(dialog.FileName);
-                System.Runtime.Serialization.Formatters.Binary.BinaryFormatter formatter =
-                    new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-                level = (Level)formatter.Deserialize(stream);
-                stream.Close();
+                using (System.IO.FileStream stream = System.IO.File.OpenRead(dialog.FileName))
+                {
+                    System.Runtime.Serialization.Formatters.Binary.BinaryFormatter formatter =
+                        new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+                    // A level file may come from anyone, so only level types are built from it.
+                    formatter.Binder = new Telveza.Utilities.LevelBinder();
+                    level = (Level)formatter.Deserialize(stream);
+                }
 
                 SetSavePath(dialog.FileName);
                 layerListBox.Items.Clear();
@@ -911,9 +914,10 @@ namespace LevelEditor
         {
             System.Runtime.Serialization.Formatters.Binary.BinaryFormatter formatter =
                     new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-            System.IO.Stream stream = System.IO.File.Create(savePath);
-            formatter.Serialize(stream, level);
-            stream.Close();
+            using (System.IO.Stream stream = System.IO.File.Create(savePath))
+            {
+                formatter.Serialize(stream, level);
+            }
             Simulator.Reset();
         }
 

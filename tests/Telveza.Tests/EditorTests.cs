@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using LevelEditor;
@@ -39,6 +40,34 @@ namespace Telveza.Tests
             MouseEventArgs click = new MouseEventArgs(MouseButtons.Left, 1, 100, 100, 0);
             Call("drawPanel_MouseDown", null, click);
             Call("drawPanel_MouseUp", null, click);
+        }
+
+        private void Open(string path)
+        {
+            // Answers the open dialog as a user would: types the path and presses Open.
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += delegate
+            {
+                timer.Stop();
+                Form dialog = System.Windows.Forms.Application.OpenForms.Cast<Form>().Single(f => f.Text == "Open Level");
+                dialog.Controls.OfType<ComboBox>().First(box => box.Text == "").Text = path;
+                dialog.Controls.OfType<Button>().First(button => button.Text == "Open").PerformClick();
+            };
+            timer.Start();
+            Call("openLevelToolStripMenuItem_Click", null, EventArgs.Empty);
+        }
+
+        [Fact]
+        public void OpeningAFileThatHoldsNoLevelBuildsNothingFromIt()
+        {
+            string path = Path.ChangeExtension(Path.GetTempFileName(), ".level");
+            using (FileStream stream = File.Create(path))
+            {
+                new BinaryFormatter().Serialize(stream, new Version(1, 2));
+            }
+
+            Exception thrown = Assert.Throws<TargetInvocationException>(() => Open(path));
+            Assert.IsType<SerializationException>(thrown.InnerException);
         }
 
         [Fact]
