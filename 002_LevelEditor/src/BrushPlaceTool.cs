@@ -52,11 +52,10 @@ namespace LevelEditor
 
             // Find all the other brushes in the range.
             List<Brush> overlap = new List<Brush>();
-            Vector2 center = (start + end) / 2f;
-            // The query box is only as large as the span between the snapped points, so it has
-            // zero size when start equals end.
-            Vector2 size = start - end;
-            size = new Vector2((float)Math.Abs(size.X), (float)Math.Abs(size.Y));
+            // The query box covers the whole area the new brushes fill, which reaches one brush
+            // past the larger snapped point, so a single brush queries its own area.
+            Vector2 size = new Vector2(xCount * 2 * prototype.Origin.X, yCount * 2 * prototype.Origin.Y);
+            Vector2 center = new Vector2(xMin, yMin) + size / 2f;
             layer.GetBrushesWithinBox(center, size, overlap);
 
             // Generate the brushes.

@@ -126,5 +126,32 @@ namespace Telveza.Tests
 
             Assert.True(Field<Level>("level").Layers[0].Brushes.Single().Deadly);
         }
+
+        [Fact]
+        public void WideBrushPlacedOnALoadedFloorReplacesEveryBrushItCovers()
+        {
+            Level level = new Level();
+            level.Layers.Add(new Layer("Gameplay"));
+            Brush metal = new Brush(@"Images\br_metal", 48, 48, 1, 0, 1, Brush.CollisionType.Rectangle, true, 1);
+            for (int x = 24; x < 4800; x += 48)
+            {
+                Brush brush = (Brush)metal.Clone();
+                brush.Position = new Vector2(x, 24);
+                level.Layers[0].AddEntity(brush);
+            }
+
+            // A loaded level keeps its brushes in a tree, searched only inside the query box; this
+            // floor's first split falls near x = 2182, inside the wide brush placed below.
+            MemoryStream stream = new MemoryStream();
+            new BinaryFormatter().Serialize(stream, level);
+            stream.Position = 0;
+            Layer layer = ((Level)new BinaryFormatter().Deserialize(stream)).Layers[0];
+
+            BrushPlaceTool tool = new BrushPlaceTool(new Brush(@"Images\br_metal", 96, 96, 1, 0, 1, Brush.CollisionType.Rectangle, true, 1));
+            tool.SetLocation(new GridGuide(), layer, new Vector2(2170, 10));
+            tool.AddToLayer(layer);
+
+            Assert.Equal(99, layer.Brushes.Count());
+        }
     }
 }
