@@ -90,10 +90,10 @@ namespace LevelEditor
         public Vector2 Snap(Vector2 point)
         {
             point /= GridUnit;
-            // Subtracting 0.5 before rounding snaps to the grid line at or below the point, so any
-            // point inside a cell maps to that cell's top-left corner. Example with GridUnit 48:
-            // 70 becomes 70/48 = 1.46, minus 0.5 rounds to 1, giving 48.
-            point = new Vector2((float)Math.Round(point.X - 0.5f), (float)Math.Round(point.Y - 0.5f));
+            // Flooring snaps to the grid line at or below the point, so any point inside a cell or
+            // on its line maps to that cell's top-left corner. Example with GridUnit 48: 70 becomes
+            // 70/48 = 1.46, which floors to 1, giving 48.
+            point = new Vector2((float)Math.Floor(point.X), (float)Math.Floor(point.Y));
             point *= GridUnit;
             return point;
         }

@@ -153,5 +153,11 @@ namespace Telveza.Tests
 
             Assert.Equal(99, layer.Brushes.Count());
         }
+
+        [Fact]
+        public void PointsOnGridLinesSnapToTheirOwnLine()
+        {
+            Assert.Equal(new Vector2(48, 144), new GridGuide().Snap(new Vector2(48, 144)));
+        }
     }
 }
