@@ -483,6 +483,9 @@ namespace LevelEditor
 
         private void drawPanel_MouseDown(object sender, MouseEventArgs e)
         {
+            // A click on the level takes the keys back from a combo box typed in before.
+            drawPanel.Focus();
+
             if (e.Button == MouseButtons.Right)
             {
                 zooming = true;
@@ -1264,7 +1267,8 @@ namespace LevelEditor
 
         private void EditorForm_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.KeyData == Keys.Delete || e.KeyData == Keys.Back)
+            // Keys typed into a combo box are its own, not a command to delete the selection.
+            if ((e.KeyData == Keys.Delete || e.KeyData == Keys.Back) && !(splitContainer.ActiveControl is ComboBox))
             {
                 foreach (object item in selectedItems)
                 {

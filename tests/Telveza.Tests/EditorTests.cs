@@ -159,5 +159,19 @@ namespace Telveza.Tests
         {
             Assert.Equal(new Vector2(48, 144), new GridGuide().Snap(new Vector2(48, 144)));
         }
+
+        [Fact]
+        public void BackspaceTypedInAComboBoxLeavesTheSelectedEntity()
+        {
+            Waypoint waypoint = new Waypoint { Name = "Top" };
+            Field<Level>("level").Layers[0].AddEntity(waypoint);
+            Field<List<Entity>>("selectedItems").Add(waypoint);
+            form.Show();
+            Field<ComboBox>("inactiveLayerView").Focus();
+
+            Call("EditorForm_KeyDown", null, new KeyEventArgs(Keys.Back));
+
+            Assert.Same(waypoint, Field<Level>("level").Layers[0].GetEntity("Top"));
+        }
     }
 }
