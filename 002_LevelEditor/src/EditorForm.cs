@@ -371,7 +371,7 @@ namespace LevelEditor
                         entity.Position = selectedStartPos[i] + delta;
                     }
                 }
-                else if (selectedTool == selectButton)
+                else if (selectedTool == selectButton && layerListBox.SelectedIndex != -1)
                 {
                     dragRect = new Rectangle();
                     dragRect.X = Math.Min(dragStart.X, e.X);
@@ -409,7 +409,7 @@ namespace LevelEditor
                     grabJointBody.Position = camera.ScreenToVirtual(new Vector2(e.X, e.Y),
                         level.Layers[layerListBox.SelectedIndex].Parallax);
                 }
-                else if (selectedTool is BrushPlaceTool)
+                else if (selectedTool is BrushPlaceTool && layerListBox.SelectedIndex != -1)
                 {
                     BrushPlaceTool tool = selectedTool as BrushPlaceTool;
                     Layer layer = level.Layers[layerListBox.SelectedIndex];
@@ -418,7 +418,7 @@ namespace LevelEditor
                     tool.SetRange(gridGuide, layer, d0, d1);
                 }
             }
-            else if (selectedTool is BrushPlaceTool)
+            else if (selectedTool is BrushPlaceTool && layerListBox.SelectedIndex != -1)
             {
                 BrushPlaceTool tool = selectedTool as BrushPlaceTool;
                 Layer layer = level.Layers[layerListBox.SelectedIndex];
@@ -454,7 +454,7 @@ namespace LevelEditor
 
             if (e.Button == MouseButtons.Left)
             {
-                if (selectedTool is BrushPlaceTool)
+                if (selectedTool is BrushPlaceTool && layerListBox.SelectedIndex != -1)
                 {
                     BrushPlaceTool tool = selectedTool as BrushPlaceTool;
                     tool.AddToLayer(level.Layers[layerListBox.SelectedIndex]);
@@ -521,7 +521,7 @@ namespace LevelEditor
 
                 // If we're clicking on the draw panel and using the grab tool,
                 // grab the first grabbable item we see and create a grab joint.
-                if (selectedTool == grabButton && selectedItems.Count == 0)
+                if (selectedTool == grabButton && selectedItems.Count == 0 && layerListBox.SelectedIndex != -1)
                 {
                     Vector2 clickLocation = camera.ScreenToVirtual(new Vector2(e.X, e.Y),
                         level.Layers[layerListBox.SelectedIndex].Parallax);
@@ -548,7 +548,7 @@ namespace LevelEditor
                         }
                     }
                 }
-                else if (selectedTool is BrushPlaceTool)
+                else if (selectedTool is BrushPlaceTool && layerListBox.SelectedIndex != -1)
                 {
                     BrushPlaceTool tool = selectedTool as BrushPlaceTool;
                     Layer layer = level.Layers[layerListBox.SelectedIndex];

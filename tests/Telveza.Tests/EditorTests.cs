@@ -173,5 +173,17 @@ namespace Telveza.Tests
 
             Assert.Same(waypoint, Field<Level>("level").Layers[0].GetEntity("Top"));
         }
+
+        [Fact]
+        public void BrushToolOverThePanelAfterTheLastLayerIsDeletedDoesNothing()
+        {
+            Field<Level>("level").Layers.RemoveAt(0);
+            Field<ListBox>("layerListBox").Items.RemoveAt(0);
+
+            PlaceBrush("Solid", "Metal");
+            Call("drawPanel_MouseMove", null, new MouseEventArgs(MouseButtons.None, 0, 120, 120, 0));
+
+            Assert.Empty(Field<Level>("level").Layers);
+        }
     }
 }
