@@ -726,7 +726,7 @@ namespace LevelEditor
                                 }
                                 else if (childElement.Name.Equals("animationFramerate"))
                                 {
-                                    fps = float.Parse(childElement.InnerXml);
+                                    fps = float.Parse(childElement.InnerXml, System.Globalization.CultureInfo.InvariantCulture);
                                 }
                                 else if (childElement.Name.Equals("startFrame"))
                                 {
@@ -746,7 +746,7 @@ namespace LevelEditor
                                 }
                                 else if (childElement.Name.Equals("friction"))
                                 {
-                                    friction = float.Parse(childElement.InnerXml);
+                                    friction = float.Parse(childElement.InnerXml, System.Globalization.CultureInfo.InvariantCulture);
                                 }
                                 else if (childElement.Name.Equals("shaderType"))
                                 {
