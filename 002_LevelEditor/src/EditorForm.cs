@@ -371,7 +371,7 @@ namespace LevelEditor
                         entity.Position = selectedStartPos[i] + delta;
                     }
                 }
-                else if (selectedTool == selectButton)
+                else if (selectedTool == selectButton && layerListBox.SelectedIndex != -1)
                 {
                     dragRect = new Rectangle();
                     dragRect.X = Math.Min(dragStart.X, e.X);
@@ -409,7 +409,7 @@ namespace LevelEditor
                     grabJointBody.Position = camera.ScreenToVirtual(new Vector2(e.X, e.Y),
                         level.Layers[layerListBox.SelectedIndex].Parallax);
                 }
-                else if (selectedTool is BrushPlaceTool)
+                else if (selectedTool is BrushPlaceTool && layerListBox.SelectedIndex != -1)
                 {
                     BrushPlaceTool tool = selectedTool as BrushPlaceTool;
                     Layer layer = level.Layers[layerListBox.SelectedIndex];
@@ -418,7 +418,7 @@ namespace LevelEditor
                     tool.SetRange(gridGuide, layer, d0, d1);
                 }
             }
-            else if (selectedTool is BrushPlaceTool)
+            else if (selectedTool is BrushPlaceTool && layerListBox.SelectedIndex != -1)
             {
                 BrushPlaceTool tool = selectedTool as BrushPlaceTool;
                 Layer layer = level.Layers[layerListBox.SelectedIndex];
@@ -454,7 +454,7 @@ namespace LevelEditor
 
             if (e.Button == MouseButtons.Left)
             {
-                if (selectedTool is BrushPlaceTool)
+                if (selectedTool is BrushPlaceTool && layerListBox.SelectedIndex != -1)
                 {
                     BrushPlaceTool tool = selectedTool as BrushPlaceTool;
                     tool.AddToLayer(level.Layers[layerListBox.SelectedIndex]);
@@ -483,6 +483,9 @@ namespace LevelEditor
 
         private void drawPanel_MouseDown(object sender, MouseEventArgs e)
         {
+            // A click on the level takes the keys back from a combo box typed in before.
+            drawPanel.Focus();
+
             if (e.Button == MouseButtons.Right)
             {
                 zooming = true;
@@ -518,7 +521,7 @@ namespace LevelEditor
 
                 // If we're clicking on the draw panel and using the grab tool,
                 // grab the first grabbable item we see and create a grab joint.
-                if (selectedTool == grabButton && selectedItems.Count == 0)
+                if (selectedTool == grabButton && selectedItems.Count == 0 && layerListBox.SelectedIndex != -1)
                 {
                     Vector2 clickLocation = camera.ScreenToVirtual(new Vector2(e.X, e.Y),
                         level.Layers[layerListBox.SelectedIndex].Parallax);
@@ -545,7 +548,7 @@ namespace LevelEditor
                         }
                     }
                 }
-                else if (selectedTool is BrushPlaceTool)
+                else if (selectedTool is BrushPlaceTool && layerListBox.SelectedIndex != -1)
                 {
                     BrushPlaceTool tool = selectedTool as BrushPlaceTool;
                     Layer layer = level.Layers[layerListBox.SelectedIndex];
@@ -723,7 +726,7 @@ namespace LevelEditor
                                 }
                                 else if (childElement.Name.Equals("animationFramerate"))
                                 {
-                                    fps = float.Parse(childElement.InnerXml);
+                                    fps = float.Parse(childElement.InnerXml, System.Globalization.CultureInfo.InvariantCulture);
                                 }
                                 else if (childElement.Name.Equals("startFrame"))
                                 {
@@ -743,7 +746,7 @@ namespace LevelEditor
                                 }
                                 else if (childElement.Name.Equals("friction"))
                                 {
-                                    friction = float.Parse(childElement.InnerXml);
+                                    friction = float.Parse(childElement.InnerXml, System.Globalization.CultureInfo.InvariantCulture);
                                 }
                                 else if (childElement.Name.Equals("shaderType"))
                                 {
@@ -888,11 +891,14 @@ namespace LevelEditor
 
             if (result == System.Windows.Forms.DialogResult.OK)
             {
-                System.IO.FileStream stream = System.IO.File.OpenRead(dialog.FileName);
-                System.Runtime.Serialization.Formatters.Binary.BinaryFormatter formatter =
-                    new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-                level = (Level)formatter.Deserialize(stream);
-                stream.Close();
+                using (System.IO.FileStream stream = System.IO.File.OpenRead(dialog.FileName))
+                {
+                    System.Runtime.Serialization.Formatters.Binary.BinaryFormatter formatter =
+                        new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+                    // A level file may come from anyone, so only level types are built from it.
+                    formatter.Binder = new Telveza.Utilities.LevelBinder();
+                    level = (Level)formatter.Deserialize(stream);
+                }
 
                 SetSavePath(dialog.FileName);
                 layerListBox.Items.Clear();
@@ -911,9 +917,10 @@ namespace LevelEditor
         {
             System.Runtime.Serialization.Formatters.Binary.BinaryFormatter formatter =
                     new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-            System.IO.Stream stream = System.IO.File.Create(savePath);
-            formatter.Serialize(stream, level);
-            stream.Close();
+            using (System.IO.Stream stream = System.IO.File.Create(savePath))
+            {
+                formatter.Serialize(stream, level);
+            }
             Simulator.Reset();
         }
 
@@ -1260,7 +1267,8 @@ namespace LevelEditor
 
         private void EditorForm_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.KeyData == Keys.Delete || e.KeyData == Keys.Back)
+            // Keys typed into a combo box are its own, not a command to delete the selection.
+            if ((e.KeyData == Keys.Delete || e.KeyData == Keys.Back) && !(splitContainer.ActiveControl is ComboBox))
             {
                 foreach (object item in selectedItems)
                 {
