@@ -7,15 +7,13 @@ namespace FarseerGames.FarseerPhysics.Enums
 {
     /// <summary>
     /// Collision category bits. A pair of geoms collides when either one's CollidesWith includes
-    /// the other's category. CategoryN is another name for CatN.
+    /// the other's category.
     /// </summary>
     [Flags]
     public enum CollisionCategories
     {
         None = 0,
         Cat1 = 1, Cat2 = 2, Cat3 = 4, Cat4 = 8, Cat5 = 16,
-        Category1 = Cat1, Category2 = Cat2, Category3 = Cat3, Category4 = Cat4, Category5 = Cat5,
-        Land = Cat1, Player = Cat3, Enemy = Cat4, Prop = Cat5, Simple = Cat1 | Cat3,
         All = int.MaxValue
     }
 

@@ -139,7 +139,7 @@ namespace Telveza.Gameplay
                 // Short downward probe that also sets gdist, which the attack job later reads to
                 // clamp the hull height. It must run each tick before ProcessJobs uses gdist on
                 // the next pass.
-                this.Layer.Intersect(position, GameUnits.UnitDirs[(Int32)Dir.Down], CollisionCategories.Land, 20, out entcheck, out gdist);
+                this.Layer.Intersect(position, GameUnits.UnitDirs[(Int32)Dir.Down], CollisionCategories.Cat1, 20, out entcheck, out gdist);
                 // Counts as grounded only over a Brush and tilted under one radian (about 57
                 // degrees), so a flipped or steep tank never deploys.
                 bool grounded = (entcheck is Brush) && Math.Abs(this.rotation) < 1;
@@ -191,7 +191,7 @@ namespace Telveza.Gameplay
                     float dist;
                     // Line of sight from the gun pivot: deploy only when the first Simple-category
                     // hit within aquisitionRadius is the player.
-                    this.Layer.Intersect(targPos, aim, CollisionCategories.Simple, this.aquisitionRadius, out entcheck, out dist);
+                    this.Layer.Intersect(targPos, aim, CollisionCategories.Cat1 | CollisionCategories.Cat3, this.aquisitionRadius, out entcheck, out dist);
                     deploy = entcheck == p;
                 }
                 
@@ -273,7 +273,7 @@ namespace Telveza.Gameplay
                     
                     Entity entcheck;
                     float dist;
-                    this.Layer.Intersect(trace, GameUnits.UnitDirs[(Int32)Dir.Down], CollisionCategories.Land, 20, out entcheck, out dist);
+                    this.Layer.Intersect(trace, GameUnits.UnitDirs[(Int32)Dir.Down], CollisionCategories.Cat1, 20, out entcheck, out dist);
 
                     if (entcheck is Brush)
                     {
@@ -334,8 +334,8 @@ namespace Telveza.Gameplay
 
             geom = GeomFactory.Instance.CreateRectangleGeom(body, BASE_X, BASE_Y);
             geom.Tag = this;
-            geom.CollisionCategories = CollisionCategories.Enemy;
-            geom.CollidesWith = CollisionCategories.Land | CollisionCategories.Player | CollisionCategories.Enemy | CollisionCategories.Prop;
+            geom.CollisionCategories = CollisionCategories.Cat4;
+            geom.CollidesWith = CollisionCategories.Cat1 | CollisionCategories.Cat3 | CollisionCategories.Cat4 | CollisionCategories.Cat5;
             geom.FrictionCoefficient = BASE_FRICTION;
 
             // custom controller for e f f i c i e n c y

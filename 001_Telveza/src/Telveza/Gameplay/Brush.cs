@@ -86,9 +86,9 @@ namespace Telveza.Gameplay
             {
                 geom.FrictionCoefficient = friction;
                 geom.Tag = this;
-                geom.CollisionCategories = CollisionCategories.Category1;
+                geom.CollisionCategories = CollisionCategories.Cat1;
                 // CollidesWith is None, so collision is decided by the other geom's mask, for
-                // example the piston head includes Category1.
+                // example the piston head includes Cat1.
                 geom.CollidesWith = CollisionCategories.None;
             }
         }

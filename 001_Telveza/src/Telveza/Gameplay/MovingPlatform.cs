@@ -45,8 +45,8 @@ namespace Telveza.Gameplay
             body.IgnoreGravity = true;
             body.Position = position;
             geom = GeomFactory.Instance.CreateRectangleGeom(smulator, body, WIDTH, HEIGHT);
-            geom.CollisionCategories = CollisionCategories.Prop;
-            geom.CollidesWith = CollisionCategories.Player | CollisionCategories.Land | CollisionCategories.Enemy | CollisionCategories.Prop;
+            geom.CollisionCategories = CollisionCategories.Cat5;
+            geom.CollidesWith = CollisionCategories.Cat3 | CollisionCategories.Cat1 | CollisionCategories.Cat4 | CollisionCategories.Cat5;
             geom.FrictionCoefficient = FRICTION;
             geom.Tag = this;
 

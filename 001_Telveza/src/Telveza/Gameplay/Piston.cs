@@ -318,10 +318,10 @@ namespace Telveza.Gameplay
 
             this.geom.Tag = this;
             this.geom.FrictionCoefficient = FRICTION;
-            this.geom.CollisionCategories = CollisionCategories.Category4;
-            // Category2 is left out, so the head never collides with its own sensor strip.
-            this.geom.CollidesWith = CollisionCategories.Category1 | CollisionCategories.Category3
-                                   | CollisionCategories.Category4 | CollisionCategories.Category5;
+            this.geom.CollisionCategories = CollisionCategories.Cat4;
+            // Cat2 is left out, so the head never collides with its own sensor strip.
+            this.geom.CollidesWith = CollisionCategories.Cat1 | CollisionCategories.Cat3
+                                   | CollisionCategories.Cat4 | CollisionCategories.Cat5;
             this.geom.CollisionHandler = this.CollisionHandler;
 
             this.contrl = new SimpleController(this.body);
@@ -334,8 +334,8 @@ namespace Telveza.Gameplay
                 // The strip is maxLength long and centred half a body width plus half maxLength
                 // out, so it starts at the body's front edge.
                 this.sgeom = GeomFactory.Instance.CreateRectangleGeom(this.sbody, this.maxLength, sprite.Height);
-                this.sgeom.CollisionCategories = CollisionCategories.Category2;
-                this.sgeom.CollidesWith = CollisionCategories.Category3;
+                this.sgeom.CollisionCategories = CollisionCategories.Cat2;
+                this.sgeom.CollidesWith = CollisionCategories.Cat3;
                 this.sgeom.CollisionHandler = this.SpotHandler;
 
                 this.sbody.Position = this.position + (sprite.Width + this.maxLength) / 2 * this.unitVec;

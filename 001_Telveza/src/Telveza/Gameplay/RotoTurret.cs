@@ -87,10 +87,10 @@ namespace Telveza.Gameplay
             this.body.Position = this.position;
             this.body.Rotation = this.rotation;
             this.geom = GeomFactory.Instance.CreateCircleGeom(psim, body, baseSprite.Width / 2, 20);
-            this.geom.CollisionCategories = CollisionCategories.Category5;
-            // Category5 is included so turrets collide with each other as well as with the world.
-            this.geom.CollidesWith = CollisionCategories.Category1 | CollisionCategories.Category3 | 
-                                     CollisionCategories.Category4 | CollisionCategories.Category5;
+            this.geom.CollisionCategories = CollisionCategories.Cat5;
+            // Cat5 is included so turrets collide with each other as well as with the world.
+            this.geom.CollidesWith = CollisionCategories.Cat1 | CollisionCategories.Cat3 | 
+                                     CollisionCategories.Cat4 | CollisionCategories.Cat5;
             this.geom.FrictionCoefficient = FRICTION;
             this.geom.CollisionHandler = CollisionHandler;
             this.geom.Tag = this;
@@ -172,7 +172,7 @@ namespace Telveza.Gameplay
                     float dist;
                     // First ray follows the true line to the player and decides where the gun
                     // should aim; it is blocked by anything in categories 1 and 3.
-                    Layer.Intersect(shootPos, sightPos, CollisionCategories.Category1 | CollisionCategories.Category3, this.aquisitionRadius,
+                    Layer.Intersect(shootPos, sightPos, CollisionCategories.Cat1 | CollisionCategories.Cat3, this.aquisitionRadius,
                                      out e, out dist);
 
                     if (e == target)
@@ -192,7 +192,7 @@ namespace Telveza.Gameplay
                         // Second ray follows where the gun actually points, so a shot is fired
                         // only once the slowly turning barrel lines up with the player.
                         sightPos = new Vector2((float)Math.Cos(gunRotation), (float)Math.Sin(gunRotation));
-                        Layer.Intersect(shootPos, sightPos, CollisionCategories.Category1 | CollisionCategories.Category3,
+                        Layer.Intersect(shootPos, sightPos, CollisionCategories.Cat1 | CollisionCategories.Cat3,
                                         this.aquisitionRadius, out e, out dist);
 
                         // Rocket turrets wait until their previous rocket is gone; bullet turrets
