@@ -107,7 +107,7 @@ namespace FarseerGames.FarseerPhysics.Dynamics
     /// </summary>
     public abstract class Controller
     {
-        public abstract void ApplyForce(float dt);
+        public abstract void Update(float dt);
 
         public abstract void Validate();
     }

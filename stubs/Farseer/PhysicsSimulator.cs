@@ -111,7 +111,7 @@ namespace FarseerGames.FarseerPhysics
             FindContacts();
 
             foreach (Controller controller in controllers)
-                controller.ApplyForce(dt);
+                controller.Update(dt);
             foreach (Body body in bodies)
             {
                 if (!body.IsStatic)

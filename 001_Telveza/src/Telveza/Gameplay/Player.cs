@@ -526,7 +526,7 @@ namespace Telveza.Gameplay
 				force = Vector2.Zero;
 			}
 
-			public override void ApplyForce(float dt)
+			public override void Update(float dt)
 			{
 				body.ApplyForce(force);
 

@@ -33,7 +33,7 @@ namespace Telveza.Gameplay
             /// Spring force toward dest, damped by velocity. When normalized, the pull has constant
             /// magnitude k whatever the distance.
             /// </summary>
-            public override void ApplyForce(float dt)
+            public override void Update(float dt)
             {
                 if (p.gogogo)
                 {
