@@ -189,7 +189,7 @@ namespace Telveza.Gameplay
                     aim.Normalize();
 
                     float dist;
-                    // Line of sight from the gun pivot: deploy only when the first Simple-category
+                    // Line of sight from the gun pivot: deploy only when the first Cat1 or Cat3
                     // hit within aquisitionRadius is the player.
                     this.Layer.Intersect(targPos, aim, CollisionCategories.Cat1 | CollisionCategories.Cat3, this.aquisitionRadius, out entcheck, out dist);
                     deploy = entcheck == p;
