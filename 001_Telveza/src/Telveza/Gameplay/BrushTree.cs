@@ -319,7 +319,7 @@ namespace Telveza.Gameplay
 
                 if (finaltmin > tValue || finaltmin > maxT || finaltmin > finaltmax) continue;
 
-                tValue = (float)Math.Max(finaltmin, 0);
+                tValue = Math.Max(finaltmin, 0);
                 intersected = b;
 
                 // A hit at t = 0 cannot be beaten, so the scan stops early.
@@ -386,7 +386,7 @@ namespace Telveza.Gameplay
             {
                 // Samples evenly spaced interior planes. With TEST_SPLITS = 10 and span 0..110,
                 // the candidates are 10, 20, ..., 100.
-                float testVal = min + (i + 1) * (max - min) / (float)(TEST_SPLITS + 1);
+                float testVal = min + (i + 1) * (max - min) / (TEST_SPLITS + 1);
                 float testCost = CalculateCostOfSplit(testVal, xAxis, min, max, brushes);
                 if (testCost < bestCost)
                 {
