@@ -233,13 +233,13 @@ namespace Telveza.Gameplay
 
                 // Same sign means the ray points away from the split, so the far side cannot be
                 // reached. A zero component never crosses.
-                bool ignoreRightSide = (deltaPosition == 0.0f) || (Math.Sign(currentPosition - node.split) == Math.Sign(deltaPosition));
+                bool ignoreFarSide = (deltaPosition == 0.0f) || (Math.Sign(currentPosition - node.split) == Math.Sign(deltaPosition));
                 // Parametric distance to the split. For example, start 100, split 150, dir 10
                 // gives t = 5, which is skipped when maxT is less than 5.
                 float splitT = (node.split - currentPosition) / deltaPosition;
-                ignoreRightSide |= splitT > maxT;
+                ignoreFarSide |= splitT > maxT;
 
-                if (!ignoreRightSide && (intersected == null || tValue > splitT))
+                if (!ignoreFarSide && (intersected == null || tValue > splitT))
                 {
                     Brush farBrush;
                     float farT;
