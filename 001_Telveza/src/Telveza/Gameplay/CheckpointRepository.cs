@@ -67,13 +67,13 @@ namespace Telveza.Gameplay {
 
 			if (gameIndex != SaveGameCount -1) {
 				// move that one to the end, keeping the others in age order
-				byte[] temp = savedGames[gameIndex];
+				byte[] savedGame = savedGames[gameIndex];
 				savedGames.RemoveAt(gameIndex);
-				savedGames.Add(temp);
+				savedGames.Add(savedGame);
 
-				ScreenShot temp2 = screenShots[gameIndex];
+				ScreenShot screenShot = screenShots[gameIndex];
 				screenShots.RemoveAt(gameIndex);
-				screenShots.Add(temp2);
+				screenShots.Add(screenShot);
 
 				dirty = true;
 				SaveOut();
