@@ -233,13 +233,13 @@ namespace Telveza.Gameplay
 
                 // Same sign means the ray points away from the split, so the far side cannot be
                 // reached. A zero component never crosses.
-                bool ignoreRightSide = (deltaPosition == 0.0f) || (Math.Sign(currentPosition - node.split) == Math.Sign(deltaPosition));
+                bool ignoreFarSide = (deltaPosition == 0.0f) || (Math.Sign(currentPosition - node.split) == Math.Sign(deltaPosition));
                 // Parametric distance to the split. For example, start 100, split 150, dir 10
                 // gives t = 5, which is skipped when maxT is less than 5.
                 float splitT = (node.split - currentPosition) / deltaPosition;
-                ignoreRightSide |= splitT > maxT;
+                ignoreFarSide |= splitT > maxT;
 
-                if (!ignoreRightSide && (intersected == null || tValue > splitT))
+                if (!ignoreFarSide && (intersected == null || tValue > splitT))
                 {
                     Brush farBrush;
                     float farT;
@@ -319,7 +319,7 @@ namespace Telveza.Gameplay
 
                 if (finaltmin > tValue || finaltmin > maxT || finaltmin > finaltmax) continue;
 
-                tValue = (float)Math.Max(finaltmin, 0);
+                tValue = Math.Max(finaltmin, 0);
                 intersected = b;
 
                 // A hit at t = 0 cannot be beaten, so the scan stops early.
@@ -386,7 +386,7 @@ namespace Telveza.Gameplay
             {
                 // Samples evenly spaced interior planes. With TEST_SPLITS = 10 and span 0..110,
                 // the candidates are 10, 20, ..., 100.
-                float testVal = min + (i + 1) * (max - min) / (float)(TEST_SPLITS + 1);
+                float testVal = min + (i + 1) * (max - min) / (TEST_SPLITS + 1);
                 float testCost = CalculateCostOfSplit(testVal, xAxis, min, max, brushes);
                 if (testCost < bestCost)
                 {
