@@ -27,11 +27,11 @@ namespace Telveza.Gameplay
                 // take entity's linear velocity into account
                 if (followEntity is PhysicalEntity)
                 {
-                    Vector2 speed = ((PhysicalEntity)followEntity).GrabBody.LinearVelocity;
-                    float speed1 = speed.Length();
+                    Vector2 velocity = ((PhysicalEntity)followEntity).GrabBody.LinearVelocity;
+                    float speed = velocity.Length();
                     // Lead grows with speed squared: at speed 500 the offset is 0.0003 * 500 * 500
                     // = 75 units along the motion.
-                    goalPos += VELOCITY2_FACTOR * speed1 * speed;
+                    goalPos += VELOCITY2_FACTOR * speed * velocity;
                 }
 
                 // Turns goalPos into the gap between camera and parallax-scaled target, so each
