@@ -56,11 +56,11 @@ namespace Telveza.Gameplay
 
                 // check line of sight with the explosion.
                 Entity blocked;
-                float dot;
+                float hitDist;
                 // A ray cast back from the entity toward the origin; a hit more than one unit short
                 // of the origin means the blast is blocked, while a wall the origin lies on is not.
-                if (dist > 0.0f && layer.Intersect(ent.Position, -diff, CollisionCategories.Cat1, dist, out blocked, out dot)
-                    && dot < dist - 1.0f)
+                if (dist > 0.0f && layer.Intersect(ent.Position, -diff, CollisionCategories.Cat1, dist, out blocked, out hitDist)
+                    && hitDist < dist - 1.0f)
                     continue;
 
                 // At zero distance the normalized direction is undefined, so neither the ray test
