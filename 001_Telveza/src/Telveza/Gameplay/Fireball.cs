@@ -343,7 +343,7 @@ namespace Telveza.Gameplay
                     if (velocity.Y >= 0)
                     {
                         // If the ball has lost enough juice, kill it:
-                        if ((velocity.Y < MILLIS_PER_PARTICLE) && (entity is Brush))
+                        if ((velocity.Y < 100) && (entity is Brush))
                             Kill();
 
                         // If not, then bounce it away:
