@@ -508,8 +508,8 @@ namespace Telveza.Gameplay
             // Both dimensions are read as the body's width and height by geometry and drawing.
             sprite = new Telveza.Visual.AnimatedSprite(tex, 40, 198);
 
-            Texture2D tex2 = ApplicationMgr.Instance.LoadContent<Texture2D>("Images\\en_crusher_arm");
-            armSprite = new Telveza.Visual.AnimatedSprite(tex2, 6, 36);
+            Texture2D armTex = ApplicationMgr.Instance.LoadContent<Texture2D>("Images\\en_crusher_arm");
+            armSprite = new Telveza.Visual.AnimatedSprite(armTex, 6, 36);
 
             if (ApplicationMgr.Instance.EditorMode)
             {
