@@ -138,7 +138,7 @@ namespace Telveza.Gameplay
             }
             // length follows the inner joint targets, scaled by f as they are.
             length -= ROPE_SPEED * f * ROPE_LINKS;
-            length = (float)Math.Max(length, 0);
+            length = Math.Max(length, 0);
         }
 
         /// <summary>
@@ -153,10 +153,10 @@ namespace Telveza.Gameplay
             {
                 // Each inner joint is capped so the whole rope cannot exceed
                 // Player.MAX_ROPE_LENGTH.
-                joints[i].TargetDistance = (float)Math.Min(joints[i].TargetDistance + ROPE_SPEED * f, Player.MAX_ROPE_LENGTH / ROPE_LINKS);
+                joints[i].TargetDistance = Math.Min(joints[i].TargetDistance + ROPE_SPEED * f, Player.MAX_ROPE_LENGTH / ROPE_LINKS);
             }
             length += ROPE_SPEED * f * ROPE_LINKS;
-            length = (float)Math.Min(length, Player.MAX_ROPE_LENGTH);
+            length = Math.Min(length, Player.MAX_ROPE_LENGTH);
         }
 
         /// <summary>
