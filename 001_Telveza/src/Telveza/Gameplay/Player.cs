@@ -411,7 +411,7 @@ namespace Telveza.Gameplay
             {
                 // Attack progress runs 0 to 4 over the cooldown. Two neighbouring frames are
                 // blended: e.g. 2.3 draws frame 6 fully and frame 7 at 30% alpha.
-                float attacking = 4 * (1f - (float)attackCooldown / ATTACK_COOLDOWN);
+                float attacking = 4 * (1f - attackCooldown / ATTACK_COOLDOWN);
                 int attackerFrame = (int)Math.Ceiling(attacking);
                 int victimFrame = (int)Math.Floor(attacking);
                 float interFrame = attacking - victimFrame;

@@ -334,7 +334,7 @@ namespace Telveza.Gameplay
             int frame = (currentCooldown > (cooldown - 10)) ? 3 : 2; //Firing guy
             // Recoil: with cooldown 60, currentCooldown 50 gives ratio 1 and offset 40, and it
             // eases back to 60 as cooldown runs out.
-            float afterKick = MathHelper.Lerp(60, 40, Math.Min(1, (float)currentCooldown / (float)(cooldown - 10)));
+            float afterKick = MathHelper.Lerp(60, 40, Math.Min(1, (float)currentCooldown / (cooldown - 10)));
             renderer.DrawSprite(gunSprite, this.position, tint, gunRotation,
                                 gunSprite.Origin - new Vector2(afterKick, 0), 1f,
                                 SpriteEffects.None, 0, frame + (shootsRockets ? 2 : 0), camera, parallax, false);

@@ -139,7 +139,7 @@ namespace Telveza.Gameplay
                             d2.X = (float)Math.Cos(gunRotation);
                             d2.Y = (float)Math.Sin(gunRotation);
 
-                            this.curShot = shootsRockets ? (Bullet)new Rocket(this) : (Bullet)new Bullet(this);
+                            this.curShot = shootsRockets ? new Rocket(this) : new Bullet(this);
                             // Spawns the shot past the gun sprite so it does not start inside the
                             // turret.
                             this.curShot.Position = p + (gunSprite.Width / 2 + GUN_ORIGIN) * d2;
@@ -189,7 +189,7 @@ namespace Telveza.Gameplay
             // Recoil: the gun sits GUN_ORIGIN back when ready and slides towards GUN_ORIGIN_MIN as
             // cooldown rises, clamped to 1 during the flash.
             float moveBack = MathHelper.Lerp(GUN_ORIGIN, GUN_ORIGIN_MIN,
-                Math.Min(1.0f, (float)currentCooldown / (float)Math.Max(1, cooldown - MUZZLE_FLASH_TICKS)));
+                Math.Min(1.0f, (float)currentCooldown / Math.Max(1, cooldown - MUZZLE_FLASH_TICKS)));
             renderer.DrawSprite(gunSprite, position + GUN_OFFSET * GameUnits.UnitDirs[walldir],
                 tint, gunRotation, gunSprite.Origin - new Vector2(moveBack, 0), 1.0f, SpriteEffects.None, 0, st + (shootsRockets ? ROCKET_FRAME_OFFSET : 0), camera, parallax, false);
             renderer.DrawSprite(baseSprite, position + GUN_OFFSET * GameUnits.UnitDirs[walldir],
