@@ -217,14 +217,14 @@ namespace Telveza.Gameplay
             body.Rotation = 0;
 
             float dist;
-            Entity obj;
+            Entity hitEntity;
             if (onGround)
             { //this wierd first part of the conditional is because i want to test the amount of room directly under the base, not at an angle, since we'll only raise the base height
                 // Casts straight down one unit beyond the radius and snaps the body so it rests
                 // 0.4 above the floor, keeping it from sinking in.
-                Layer.Intersect(position, GameUnits.UnitDirs[1], geom.CollisionCategories, sprite.Width / 2 + 1, out obj, out dist);
+                Layer.Intersect(position, GameUnits.UnitDirs[1], geom.CollisionCategories, sprite.Width / 2 + 1, out hitEntity, out dist);
 
-                if (obj != null)
+                if (hitEntity != null)
                 {
                     position.Y += dist - sprite.Width / 2 + 0.4f; //make sure we dont walk through the floor, but fine-tune it to the sprite's dimensions
                     body.Position = position;
@@ -351,10 +351,10 @@ namespace Telveza.Gameplay
             if (ropeCooldown == 0)
             {
                 Vector2 direction = controller.GetAimDirection();
-                if (direction != Vector2.Zero && Layer.Intersect(position, direction, CollisionCategories.Cat1 | CollisionCategories.Cat4 | CollisionCategories.Cat5, MAX_ROPE_LENGTH, out obj, out dist) &&
-                    dist < MAX_ROPE_LENGTH && obj != null && obj is IRopeable)
+                if (direction != Vector2.Zero && Layer.Intersect(position, direction, CollisionCategories.Cat1 | CollisionCategories.Cat4 | CollisionCategories.Cat5, MAX_ROPE_LENGTH, out hitEntity, out dist) &&
+                    dist < MAX_ROPE_LENGTH && hitEntity != null && hitEntity is IRopeable)
                 {
-                    if (((IRopeable)obj).RopeAnchor != null)
+                    if (((IRopeable)hitEntity).RopeAnchor != null)
                         controller.ReticleColor = Color.White;
                     if (controller.IsRoping())
                     {
@@ -368,14 +368,14 @@ namespace Telveza.Gameplay
 
                             AudioMgr.Instance.PlaySound("rope_attach");
 
-                            Body anchor = ((IRopeable)obj).RopeAnchor;
+                            Body anchor = ((IRopeable)hitEntity).RopeAnchor;
                             // The attach offset is the hit point relative to the anchor body, or
                             // to the entity's position when it has none.
-                            rope = new Rope(obj, position + dist * direction - (anchor == null ? obj.Position : anchor.Position), this, Vector2.Zero);
+                            rope = new Rope(hitEntity, position + dist * direction - (anchor == null ? hitEntity.Position : anchor.Position), this, Vector2.Zero);
 
                             Layer.AddEntity(rope);
-                            if (obj is CollapsingBrush)
-                                (obj as CollapsingBrush).Nudge();
+                            if (hitEntity is CollapsingBrush)
+                                (hitEntity as CollapsingBrush).Nudge();
                             // Blocks new ropes for 60 ticks.
                             ropeCooldown = 60;
                         }
@@ -412,11 +412,11 @@ namespace Telveza.Gameplay
                 // Attack progress runs 0 to 4 over the cooldown. Two neighbouring frames are
                 // blended: e.g. 2.3 draws frame 6 fully and frame 7 at 30% alpha.
                 float attacking = 4 * (1f - attackCooldown / ATTACK_COOLDOWN);
-                int attackerFrame = (int)Math.Ceiling(attacking);
-                int victimFrame = (int)Math.Floor(attacking);
-                float interFrame = attacking - victimFrame;
-                renderer.DrawSprite(attackSprite, position, new Color(255, 255, 255, 255), 0, attackSprite.Origin + new Vector2(0, sprite.Origin.Y), 1f, face, 0f, 4 + victimFrame, camera, parallax, false);
-                renderer.DrawSprite(attackSprite, position, new Color(255, 255, 255, (Byte)(interFrame * 255)), 0, attackSprite.Origin + new Vector2(0, sprite.Origin.Y), 1f, face, 0f, 4 + attackerFrame, camera, parallax, false);
+                int nextFrame = (int)Math.Ceiling(attacking);
+                int baseFrame = (int)Math.Floor(attacking);
+                float interFrame = attacking - baseFrame;
+                renderer.DrawSprite(attackSprite, position, new Color(255, 255, 255, 255), 0, attackSprite.Origin + new Vector2(0, sprite.Origin.Y), 1f, face, 0f, 4 + baseFrame, camera, parallax, false);
+                renderer.DrawSprite(attackSprite, position, new Color(255, 255, 255, (Byte)(interFrame * 255)), 0, attackSprite.Origin + new Vector2(0, sprite.Origin.Y), 1f, face, 0f, 4 + nextFrame, camera, parallax, false);
             }
             else
                 renderer.DrawSprite(sprite, position, tint, body.Rotation, sprite.Origin, 1f, face, 0f, currentAnimation.Frame, camera, parallax, false);
