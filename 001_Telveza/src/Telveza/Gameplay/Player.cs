@@ -222,7 +222,7 @@ namespace Telveza.Gameplay
             { //this wierd first part of the conditional is because i want to test the amount of room directly under the base, not at an angle, since we'll only raise the base height
                 // Casts straight down one unit beyond the radius and snaps the body so it rests
                 // 0.4 above the floor, keeping it from sinking in.
-                Layer.Intersect(position, GameUnits.UnitDirs[1], geom.CollisionCategories, sprite.Width / 2 + 1, out hitEntity, out dist);
+                Layer.Intersect(position, GameUnits.UnitDirs[(int)Dir4.Down], geom.CollisionCategories, sprite.Width / 2 + 1, out hitEntity, out dist);
 
                 if (hitEntity != null)
                 {
