@@ -91,10 +91,10 @@ namespace Telveza.Gameplay
             // In the editor the probe reaches any distance so a placed turret snaps to the wall
             // behind it; in play it only reaches 0.625 of the sprite height.
             float len = ApplicationMgr.Instance.EditorMode ? float.PositiveInfinity : (0.625f * baseSprite.Height);
-            Entity mma;
+            Entity wall;
             float depth;
-            this.Layer.Intersect(position, -GameUnits.UnitDirs[walldir], FarseerGames.FarseerPhysics.Enums.CollisionCategories.Cat1, len, out mma, out depth);
-            if (mma is Brush)
+            this.Layer.Intersect(position, -GameUnits.UnitDirs[walldir], FarseerGames.FarseerPhysics.Enums.CollisionCategories.Cat1, len, out wall, out depth);
+            if (wall is Brush)
             {
                 // Moves the turret so its centre is half the base height from the brush surface.
                 depth -= d;
@@ -109,14 +109,14 @@ namespace Telveza.Gameplay
                 {
                     Vector2 p = position + GUN_OFFSET * GameUnits.UnitDirs[walldir];
                     Entity trace;
-                    Vector2 d2 = player.Position - p;
-                    d2.Normalize();
+                    Vector2 dir = player.Position - p;
+                    dir.Normalize();
                     // Aims at the player only when the line of sight hits the player before any
                     // Cat1 or Cat3 geometry.
-                    this.Layer.Intersect(p, d2, FarseerGames.FarseerPhysics.Enums.CollisionCategories.Cat1 | FarseerGames.FarseerPhysics.Enums.CollisionCategories.Cat3, aquisitionRadius, out trace, out depth);
+                    this.Layer.Intersect(p, dir, FarseerGames.FarseerPhysics.Enums.CollisionCategories.Cat1 | FarseerGames.FarseerPhysics.Enums.CollisionCategories.Cat3, aquisitionRadius, out trace, out depth);
                     if (trace == player)
                     {
-                        goalGunRotation = (float)Math.Atan2(d2.Y, d2.X);
+                        goalGunRotation = (float)Math.Atan2(dir.Y, dir.X);
                     }
                     else
                     {
@@ -125,8 +125,8 @@ namespace Telveza.Gameplay
                     }
                     if (currentCooldown == 0)
                     {
-                        d2 = new Vector2((float)Math.Cos(gunRotation), (float)Math.Sin(gunRotation));
-                        this.Layer.Intersect(p, d2, FarseerGames.FarseerPhysics.Enums.CollisionCategories.Cat1 | FarseerGames.FarseerPhysics.Enums.CollisionCategories.Cat3, aquisitionRadius, out trace, out depth);
+                        dir = new Vector2((float)Math.Cos(gunRotation), (float)Math.Sin(gunRotation));
+                        this.Layer.Intersect(p, dir, FarseerGames.FarseerPhysics.Enums.CollisionCategories.Cat1 | FarseerGames.FarseerPhysics.Enums.CollisionCategories.Cat3, aquisitionRadius, out trace, out depth);
                         // A second trace along the current gun angle, since the gun may still be
                         // turning; rocket turrets wait until their last rocket is gone.
                         if (trace == player && depth < aquisitionRadius && (!shootsRockets || curShot == null || !curShot.IsAlive))
@@ -136,14 +136,14 @@ namespace Telveza.Gameplay
                             else
                                 AudioMgr.Instance.PlaySound("shoot");
 
-                            d2.X = (float)Math.Cos(gunRotation);
-                            d2.Y = (float)Math.Sin(gunRotation);
+                            dir.X = (float)Math.Cos(gunRotation);
+                            dir.Y = (float)Math.Sin(gunRotation);
 
                             this.curShot = shootsRockets ? new Rocket(this) : new Bullet(this);
                             // Spawns the shot past the gun sprite so it does not start inside the
                             // turret.
-                            this.curShot.Position = p + (gunSprite.Width / 2 + GUN_ORIGIN) * d2;
-                            this.curShot.Velocity = (shootsRockets ? MUZZLE_VELOCITY_ROCKETS : MUZZLE_VELOCITY) * d2;
+                            this.curShot.Position = p + (gunSprite.Width / 2 + GUN_ORIGIN) * dir;
+                            this.curShot.Velocity = (shootsRockets ? MUZZLE_VELOCITY_ROCKETS : MUZZLE_VELOCITY) * dir;
                             this.Layer.AddEntity(this.curShot);
                             this.currentCooldown = this.cooldown;
                         }
