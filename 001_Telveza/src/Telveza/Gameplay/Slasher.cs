@@ -143,9 +143,9 @@ namespace Telveza.Gameplay
 				float dist;
 				if(!ApplicationMgr.Instance.EditorMode) {
 					//legacy acceleration
-					float dir = Vector2.Dot(body.LinearVelocity, GameUnits.UnitDirs[fwdir]);
-					body.LinearVelocity = dir * GameUnits.UnitDirs[fwdir];
-					if(dir < maxVel) {
+					float fwdVel = Vector2.Dot(body.LinearVelocity, GameUnits.UnitDirs[fwdir]);
+					body.LinearVelocity = fwdVel * GameUnits.UnitDirs[fwdir];
+					if(fwdVel < maxVel) {
 						contrl.force = MV_ACCEL * MASS * GameUnits.UnitDirs[fwdir];
 					} else { 
 						contrl.force = Vector2.Zero;
@@ -154,8 +154,8 @@ namespace Telveza.Gameplay
 				Entity intersected;
 				// The editor probes with unlimited range so a placed slasher snaps to any wall
 				// behind it.
-				float median = ApplicationMgr.Instance.EditorMode? float.PositiveInfinity : sprite.Width;
-				Layer.Intersect(position, -GameUnits.UnitDirs[walldir], CollisionCategories.Cat1, median, out intersected, out dist);
+				float searchRange = ApplicationMgr.Instance.EditorMode? float.PositiveInfinity : sprite.Width;
+				Layer.Intersect(position, -GameUnits.UnitDirs[walldir], CollisionCategories.Cat1, searchRange, out intersected, out dist);
 				if(intersected is Brush && ((Brush)intersected).RopeAttachable) {
 					// Moves the body so its centre sits half a width plus 0.5 from the wall
 					// surface.
