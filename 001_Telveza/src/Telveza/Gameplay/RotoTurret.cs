@@ -183,7 +183,7 @@ namespace Telveza.Gameplay
                     {
                         // With no clear line to the player the gun swings back to pointing left
                         // (pi radians).
-                        goalGunRotation = goalGunRotation = MathHelper.Pi;
+                        goalGunRotation = MathHelper.Pi;
                     }
 
                     if (currentCooldown == 0)
