@@ -278,8 +278,8 @@ namespace Telveza.Gameplay
             //Handle rope synthesis
             if (rope != null && rope.Connected)
             {
-                // Pushing up shortens the slack by lengthening... the rope length follows the
-                // vertical input: up calls increaseLength, down calls decreaseLength.
+                // The rope length follows the vertical input: up calls increaseLength, down calls
+                // decreaseLength.
                 if (velocVect.Y < 0)
                     rope.increaseLength(-velocVect.Y);
                 if (velocVect.Y > 0)

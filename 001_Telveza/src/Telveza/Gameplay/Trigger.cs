@@ -205,8 +205,7 @@ namespace Telveza.Gameplay
         private void JournalTrigger_OnTrip(object sender, EventArgs e)
         {
             TrigEnabled = false;
-            // Passes in the current perspective, presumably so the dialog can go back to it when
-            // closed.
+            // Passes in the current perspective so the dialog goes back to it when closed.
             ApplicationMgr.Instance.CurrentPerspective = new Interface.DialogPerspective((string[])text.ToArray(typeof(string)),Interface.DialogPerspective.Icon.Journal,new Rectangle(256,32,512,192),ApplicationMgr.Instance.CurrentPerspective);
         }
         public void SetText(string[] loremipsum)

@@ -14,7 +14,7 @@ namespace Telveza.Gameplay
     public class WaypointForceController : MoveController
     {
         /// <summary>
-        /// Not referenced in the shown code; HandleJob uses its own squared constant.
+        /// Not referenced; HandleJob uses its own squared constant.
         /// </summary>
         private const float DEST_EPSILON = 50f;
 
@@ -84,8 +84,8 @@ namespace Telveza.Gameplay
             if (j is MoveJob)
             {
                 dest = ((MoveJob)j).destination;
-                // Once set, the spring keeps pulling toward the latest destination; nothing shown
-                // clears gogogo.
+                // Once set, the spring keeps pulling toward the latest destination; nothing clears
+                // gogogo.
                 gogogo = true;
                 JobQueue jq = p.JQEntity.JobQueue;
                 const float DISTEP2 = 2500f; // 50 ** 2, but whatever
