@@ -27,7 +27,7 @@ namespace Telveza.Gameplay
 		/// Wall direction index 0..3 into GameUnits.UnitDirs, with rotation equal to walldir
 		/// quarter-turns. Forward is the next index, or the previous one when ccw.
 		/// </summary>
-		private int walldir = 3;
+		private int walldir = (int)Dir4.Up;
 		private bool ccw;
 		private float maxVel = 250f;
         private bool attached;
@@ -243,11 +243,11 @@ namespace Telveza.Gameplay
 				} else if(noStickCooldown == 0) {
 					// The dominant normal axis picks which wall to stick to.
 					if(Math.Abs(normal.X) > Math.Abs(normal.Y)) {
-						if(normal.X > 0) walldir = 0;
-						else walldir = 2;
+						if(normal.X > 0) walldir = (int)Dir4.Right;
+						else walldir = (int)Dir4.Left;
 					} else {
-						if(normal.Y > 0) walldir = 1;
-						else walldir = 3;
+						if(normal.Y > 0) walldir = (int)Dir4.Down;
+						else walldir = (int)Dir4.Up;
 					}
 					float dist;
 					Entity intersected;

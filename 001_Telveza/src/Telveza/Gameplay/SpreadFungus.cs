@@ -28,7 +28,7 @@ namespace Telveza.Gameplay
 
         int cooldown = 120;
         int currentCooldown;
-        int walldir = 3;
+        int walldir = (int)Dir4.Up;
 
         static AnimatedSprite sprite;
 
