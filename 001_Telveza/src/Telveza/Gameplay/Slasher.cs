@@ -27,7 +27,7 @@ namespace Telveza.Gameplay
 		/// Wall direction index 0..3 into GameUnits.UnitDirs, with rotation equal to walldir
 		/// quarter-turns. Forward is the next index, or the previous one when ccw.
 		/// </summary>
-		private int walldir = 3;
+		private int walldir = (int)Dir4.Up;
 		private bool ccw;
 		private float maxVel = 250f;
         private bool attached;
@@ -143,9 +143,9 @@ namespace Telveza.Gameplay
 				float dist;
 				if(!ApplicationMgr.Instance.EditorMode) {
 					//legacy acceleration
-					float dir = Vector2.Dot(body.LinearVelocity, GameUnits.UnitDirs[fwdir]);
-					body.LinearVelocity = dir * GameUnits.UnitDirs[fwdir];
-					if(dir < maxVel) {
+					float fwdVel = Vector2.Dot(body.LinearVelocity, GameUnits.UnitDirs[fwdir]);
+					body.LinearVelocity = fwdVel * GameUnits.UnitDirs[fwdir];
+					if(fwdVel < maxVel) {
 						contrl.force = MV_ACCEL * MASS * GameUnits.UnitDirs[fwdir];
 					} else { 
 						contrl.force = Vector2.Zero;
@@ -154,8 +154,8 @@ namespace Telveza.Gameplay
 				Entity intersected;
 				// The editor probes with unlimited range so a placed slasher snaps to any wall
 				// behind it.
-				float median = ApplicationMgr.Instance.EditorMode? float.PositiveInfinity : sprite.Width;
-				Layer.Intersect(position, -GameUnits.UnitDirs[walldir], CollisionCategories.Cat1, median, out intersected, out dist);
+				float searchRange = ApplicationMgr.Instance.EditorMode? float.PositiveInfinity : sprite.Width;
+				Layer.Intersect(position, -GameUnits.UnitDirs[walldir], CollisionCategories.Cat1, searchRange, out intersected, out dist);
 				if(intersected is Brush && ((Brush)intersected).RopeAttachable) {
 					// Moves the body so its centre sits half a width plus 0.5 from the wall
 					// surface.
@@ -243,11 +243,11 @@ namespace Telveza.Gameplay
 				} else if(noStickCooldown == 0) {
 					// The dominant normal axis picks which wall to stick to.
 					if(Math.Abs(normal.X) > Math.Abs(normal.Y)) {
-						if(normal.X > 0) walldir = 0;
-						else walldir = 2;
+						if(normal.X > 0) walldir = (int)Dir4.Right;
+						else walldir = (int)Dir4.Left;
 					} else {
-						if(normal.Y > 0) walldir = 1;
-						else walldir = 3;
+						if(normal.Y > 0) walldir = (int)Dir4.Down;
+						else walldir = (int)Dir4.Up;
 					}
 					float dist;
 					Entity intersected;
