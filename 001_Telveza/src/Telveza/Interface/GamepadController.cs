@@ -27,7 +27,7 @@ namespace Telveza.Interface
         public override Vector2 GetAimPointer()
         {
             // Scaled by 90 so the reticle distance matches the keyboard controller's cap.
-            return GetAimDirection() * 90f;
+            return GetAimDirection() * AIMING_RADIUS;
         }
 
         public override Vector2 GetPlayerMovement()

@@ -28,10 +28,10 @@ namespace Telveza.Interface
             Vector2 aim = controls.GetAimPointer();
             // When the aim leaves the 90-unit circle it is scaled back onto it and the mouse is
             // warped there, so the pointer can't drift further out. E.g. (180, 0) becomes (90, 0).
-            if (aim.Length() > 90)
+            if (aim.Length() > AIMING_RADIUS)
             {
                 aim.Normalize();
-                aim *= 90f;
+                aim *= AIMING_RADIUS;
                 // Warping is skipped while the window is inactive so the cursor isn't grabbed from
                 // other applications.
                 if (gameEngine.IsActive)
