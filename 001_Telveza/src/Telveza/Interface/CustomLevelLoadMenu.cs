@@ -36,7 +36,7 @@ namespace Telveza.Interface
 
             //create the menu items
             int x = r.VirtualResolution.ScreenWidth / 2;
-            int y = 250;
+            int width = 250;
             int height = 50;
 
             int currY = 325;
@@ -48,7 +48,7 @@ namespace Telveza.Interface
             if (page > 0)
             {
                 TextMenuItem prev = new TextMenuItem("Previous", Renderer.PixelFont,
-                    new Rectangle(x - (y / 2), currY, y, height),
+                    new Rectangle(x - (width / 2), currY, width, height),
                     Color.White, Color.Tomato);
                 prev.Selected += new EventHandler(prev_Selected);
                 AddMenuItem(prev);
@@ -66,7 +66,7 @@ namespace Telveza.Interface
 
                 //new game options
                 TextMenuItem item = new TextMenuItem(name, Renderer.PixelFont,
-                    new Rectangle(x - (y / 2), currY, y, height),
+                    new Rectangle(x - (width / 2), currY, width, height),
                     Color.White, Color.Tomato);
                 item.Selected += new EventHandler(item_Selected);
                 // The Tag holds the index into customLevels so item_Selected can find the file
@@ -86,7 +86,7 @@ namespace Telveza.Interface
             if (page < pages - 1)
             {
                 TextMenuItem next = new TextMenuItem("Next", Renderer.PixelFont,
-                    new Rectangle(x - (y / 2), currY, y, height),
+                    new Rectangle(x - (width / 2), currY, width, height),
                     Color.White, Color.Tomato);
                 next.Selected += new EventHandler(next_Selected);
                 AddMenuItem(next);
@@ -94,11 +94,11 @@ namespace Telveza.Interface
                 currY += 50;
             }
 
-            TextMenuItem item2 = new TextMenuItem("Back", Renderer.PixelFont,
-                new Rectangle(x - (y / 2), currY, y, height),
+            TextMenuItem back = new TextMenuItem("Back", Renderer.PixelFont,
+                new Rectangle(x - (width / 2), currY, width, height),
                 Color.White, Color.Tomato);
-            item2.Selected += new EventHandler(back_Selected);
-            AddMenuItem(item2);
+            back.Selected += new EventHandler(back_Selected);
+            AddMenuItem(back);
 
         }
 
