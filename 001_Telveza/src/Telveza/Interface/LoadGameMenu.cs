@@ -11,7 +11,7 @@ namespace Telveza.Interface
         private Microsoft.Xna.Framework.Graphics.Texture2D screenShot = null;
         public LoadGameMenu()
         {
-            int x = Telveza.Application.ApplicationMgr.Instance.Resolution.XOffset + 10, y = 125;
+            int x = Telveza.Application.ApplicationMgr.Instance.Resolution.XOffset + 10, width = 125;
             int h = 25;
 
             this.Background = Telveza.Application.ApplicationMgr.Instance.LoadContent<Microsoft.Xna.Framework.Graphics.Texture2D>(@"Images\mu_background");
@@ -20,8 +20,8 @@ namespace Telveza.Interface
             // starting at y 325.
             for (int i = Gameplay.CheckpointRepository.Instance.SaveGameCount - 1; i >= 0; i--)
             {
-                // The rectangle uses y (125) as its width, and x + y / 2 as its left edge.
-                TextMenuItem item = new TextMenuItem("Checkpoint", Telveza.Visual.Renderer.PixelFont, new Microsoft.Xna.Framework.Rectangle(x + y / 2, start, y, h), Microsoft.Xna.Framework.Graphics.Color.White, Microsoft.Xna.Framework.Graphics.Color.Tomato);
+                // The rectangle's left edge is x + width / 2.
+                TextMenuItem item = new TextMenuItem("Checkpoint", Telveza.Visual.Renderer.PixelFont, new Microsoft.Xna.Framework.Rectangle(x + width / 2, start, width, h), Microsoft.Xna.Framework.Graphics.Color.White, Microsoft.Xna.Framework.Graphics.Color.Tomato);
                 item.Selected += item_Selected;
                 item.Tag = i;
                 // Only the first item listed gets a preview, because hover hasn't changed yet.
@@ -30,7 +30,7 @@ namespace Telveza.Interface
                 this.AddMenuItem(item);
                 start += 50;
             }
-            TextMenuItem back = new TextMenuItem("Back", Visual.Renderer.PixelFont, new Microsoft.Xna.Framework.Rectangle(x + y / 2, start, y, h), Microsoft.Xna.Framework.Graphics.Color.White, Microsoft.Xna.Framework.Graphics.Color.Tomato);
+            TextMenuItem back = new TextMenuItem("Back", Visual.Renderer.PixelFont, new Microsoft.Xna.Framework.Rectangle(x + width / 2, start, width, h), Microsoft.Xna.Framework.Graphics.Color.White, Microsoft.Xna.Framework.Graphics.Color.Tomato);
             back.Selected += back_Selected;
             this.AddMenuItem(back);
 
