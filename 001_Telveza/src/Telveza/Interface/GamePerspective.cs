@@ -50,7 +50,7 @@ namespace Telveza.Interface
         {
             FileStream stream = File.OpenRead(name);
             byte[] data = new byte[stream.Length];
-            stream.Read(data, (int)0, (int)stream.Length);
+            stream.Read(data, 0, (int)stream.Length);
             stream.Close();
             
             LoadLevel(data, createCheckpoint);
