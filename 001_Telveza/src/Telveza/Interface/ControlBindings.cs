@@ -110,8 +110,7 @@ namespace Telveza.Interface
             set
             {
                 // Clamps to 0..1: -0.2 becomes 0 and 1.5 becomes 1.
-                float temp = Math.Max(value, 0);
-                leftthresh = Math.Min(temp, (float)1.0);
+                leftthresh = Math.Min(Math.Max(value, 0), (float)1.0);
             }
         }
 
@@ -124,8 +123,7 @@ namespace Telveza.Interface
             }
             set
             {
-                float temp = Math.Max(value, 0);
-                rightthresh = Math.Min(temp, (float)1.0);
+                rightthresh = Math.Min(Math.Max(value, 0), (float)1.0);
             }
         }
 
