@@ -52,9 +52,9 @@ namespace Telveza.Interface
 			
 			//Create items
 			int x = ApplicationMgr.Instance.Resolution.VirtualResolution.ScreenWidth / 2;
-			// y doubles as the item width: each rectangle is y wide and starts at x - y/2, so
-			// items are centred on the screen midline.
-			int y = 250;
+			// Each rectangle is width wide and starts at x - width/2, so items are centred on
+			// the screen midline.
+			int width = 250;
 			int height = 50;
 			
 			//Load background
@@ -64,12 +64,12 @@ namespace Telveza.Interface
 			Texture2D btnSprite = ApplicationMgr.Instance.LoadContent<Texture2D>("Images\\mu_selections");
 			// Created here but never attached to any item; the text items draw with the pixel font
 			// instead.
-			AnimatedSprite btnAnim = new AnimatedSprite(btnSprite, y, height);
+			AnimatedSprite btnAnim = new AnimatedSprite(btnSprite, width, height);
 			
 			//New Game
 			newgame = new TextMenuItem("New Game",
 			                           Renderer.PixelFont,
-			                           new Rectangle(x-(y/2), 325, y, height),
+			                           new Rectangle(x-(width/2), 325, width, height),
 			                           Color.White, Color.Yellow);
 			newgame.Selected += new EventHandler(newgame_Selected);
 			AddMenuItem(newgame);
@@ -77,7 +77,7 @@ namespace Telveza.Interface
 			//Load Game
 			loadgame = new TextMenuItem("Load Game",
 			                            Renderer.PixelFont,
-			                            new Rectangle(x-(y/2), 375, y, height),
+			                            new Rectangle(x-(width/2), 375, width, height),
 			                            Color.White, Color.Yellow);
 			loadgame.Selected += new EventHandler(loadgame_Selected);
 			AddMenuItem(loadgame);
@@ -85,7 +85,7 @@ namespace Telveza.Interface
 			//Load Custom Level
 			loadcustom = new TextMenuItem("Custom Level",
 			                              Renderer.PixelFont,
-			                              new Rectangle(x - (y / 2), 425, y, height),
+			                              new Rectangle(x - (width / 2), 425, width, height),
 			                              Color.White, Color.Yellow);
 			loadcustom.Selected += new EventHandler(loadcustom_Selected);
 			AddMenuItem(loadcustom);
@@ -93,7 +93,7 @@ namespace Telveza.Interface
 			//Options
 			options = new TextMenuItem("Options",
 			                           Renderer.PixelFont,
-			                           new Rectangle(x-(y/2), 475, y, height),
+			                           new Rectangle(x-(width/2), 475, width, height),
 			                           Color.White, Color.Yellow);
 			options.Selected += new EventHandler(options_Selected);
 			AddMenuItem(options);
@@ -101,7 +101,7 @@ namespace Telveza.Interface
 			//Credits
 			credits = new TextMenuItem("Credits",
 			                           Renderer.PixelFont,
-			                           new Rectangle(x-(y/2), 525, y, height),
+			                           new Rectangle(x-(width/2), 525, width, height),
 			                           Color.White, Color.Yellow);
 			credits.Selected += new EventHandler(credits_Selected);
 			AddMenuItem(credits);
@@ -109,7 +109,7 @@ namespace Telveza.Interface
 			//Stage(menu item is added on cheatcode entry)
 			loadstage = new TextMenuItem("Load Stage",
 			                             Renderer.PixelFont,
-			                             new Rectangle(x-(y/2), 575, y, height),
+			                             new Rectangle(x-(width/2), 575, width, height),
 			                             Color.White, Color.Yellow);
 			// The handler is wired now but the item is only added to the menu once the cheat keys
 			// are pressed in Update.
@@ -118,7 +118,7 @@ namespace Telveza.Interface
 			//Exit
 			quitgame = new TextMenuItem("Quit Game",
 			                            Renderer.PixelFont,
-			                            new Rectangle(x-(y/2), 625, y, height),
+			                            new Rectangle(x-(width/2), 625, width, height),
 			                            Color.White, Color.Yellow);
 			quitgame.Selected += new EventHandler(quitgame_Selected);
 			AddMenuItem(quitgame);
