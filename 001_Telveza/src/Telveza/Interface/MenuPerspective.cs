@@ -99,7 +99,7 @@ namespace Telveza.Interface
         public virtual void Update(float dt)
         {
             IMenuController hard = Telveza.Application.ApplicationMgr.Instance.MenuControl;
-            Vector2 cursorMovement = hard.HoverPosition;
+            Vector2 cursorPosition = hard.HoverPosition;
 
             if (hard.Selecting)
             {
@@ -113,7 +113,7 @@ namespace Telveza.Interface
                 {
                     Rectangle rect = menuItems[hoverIndex].Location;
                     // Pointer selection only counts if the pointer is still over the hovered item.
-                    if (rect.Contains(new Point((int)cursorMovement.X, (int)cursorMovement.Y)) && hard.CanHover)
+                    if (rect.Contains(new Point((int)cursorPosition.X, (int)cursorPosition.Y)) && hard.CanHover)
                     {
                         menuItems[hoverIndex].Select();
                     }
@@ -130,7 +130,7 @@ namespace Telveza.Interface
                     {
                         // The later item wins when rectangles overlap; disabled items never take
                         // hover.
-                        if (menuItems[i].Location.Contains(new Point((int)cursorMovement.X, (int)cursorMovement.Y)))
+                        if (menuItems[i].Location.Contains(new Point((int)cursorPosition.X, (int)cursorPosition.Y)))
                         {
                             hoverIndex = i;
                         }
