@@ -82,7 +82,7 @@ namespace Telveza.Interface
 
             XmlSerializer s = new XmlSerializer(typeof(ControlBindings));
             TextWriter w = new StreamWriter("Config/GamepadControls.xml");
-            s.Serialize(w, (object)controls);
+            s.Serialize(w, controls);
             w.Close();
 
         }
