@@ -591,8 +591,7 @@ namespace Telveza.Interface
             // Offset from the screen centre in pixels. On an 800x600 screen, a cursor at (400,
             // 300) gives (0, 0). Halving uses integer division, so an odd width rounds the centre
             // down.
-            Vector2 mouse = new Vector2(newState.X - (ApplicationMgr.Instance.Resolution.ScreenWidth / 2), newState.Y - (ApplicationMgr.Instance.Resolution.ScreenHeight / 2));
-            return mouse;
+            return new Vector2(newState.X - (ApplicationMgr.Instance.Resolution.ScreenWidth / 2), newState.Y - (ApplicationMgr.Instance.Resolution.ScreenHeight / 2));
         }
     }
 }
