@@ -56,10 +56,10 @@ namespace Telveza.Visual
         /// <summary>
         /// Draws a frame into a destination rectangle with rotation, origin, effects and depth.
         /// </summary>
-        public void Draw(SpriteBatch spriteBatch, Rectangle destRect, Color color, float rotation, Vector2 position, SpriteEffects effects, float depth, int frame)
+        public void Draw(SpriteBatch spriteBatch, Rectangle destRect, Color color, float rotation, Vector2 origin, SpriteEffects effects, float depth, int frame)
         {
             Rectangle rect = GetSourceRectangle(frame);
-            spriteBatch.Draw(texture, destRect, rect, color, rotation, position, effects, depth);
+            spriteBatch.Draw(texture, destRect, rect, color, rotation, origin, effects, depth);
         }
 
         /// <summary>

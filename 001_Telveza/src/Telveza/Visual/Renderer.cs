@@ -261,11 +261,11 @@ namespace Telveza.Visual
             sprite.Draw(spriteBatch, position, color, rotation, origin, scale, effects, depth, frame);
         }
 
-        public void DrawSprite(AnimatedSprite sprite, Rectangle destRect, Color color, float rotation, Vector2 position, SpriteEffects effects, float depth, int frame, bool additive)
+        public void DrawSprite(AnimatedSprite sprite, Rectangle destRect, Color color, float rotation, Vector2 origin, SpriteEffects effects, float depth, int frame, bool additive)
         {
             SetAdditiveMode(additive);
 
-            sprite.Draw(spriteBatch, destRect, color, rotation, position, effects, depth, frame);
+            sprite.Draw(spriteBatch, destRect, color, rotation, origin, effects, depth, frame);
         }
 
         public void DrawBackground(Texture2D texture, Resolution resolution, bool additive)
