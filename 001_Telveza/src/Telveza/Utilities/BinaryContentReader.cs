@@ -6,8 +6,7 @@ namespace Telveza.Utilities {
         protected override byte[] Read(ContentReader input, byte[] existingInstance) {
             // The format is a 32-bit length then exactly that many bytes.
             int count = input.ReadInt32();
-            byte[] array = input.ReadBytes(count);
-            return array;
+            return input.ReadBytes(count);
         }
     }
 }
