@@ -26,9 +26,7 @@ namespace ForgottenSky
     {
       base.Begin();
 
-      string name = "Journal1";
-      string[] data = new string[] { "Pressing I-L-M\ntogether at the\nmain menu.", "will provide\nnew options to you." };
-      SetJournalText(name, data);
+      SetJournalText("Journal1", new string[] { "Pressing I-L-M\ntogether at the\nmain menu.", "will provide\nnew options to you." });
 
       gameplay = Level.GetLayer("Gameplay");
       bossEye = gameplay.GetEntity("BossEye") as BossEye;
@@ -108,12 +106,10 @@ namespace ForgottenSky
     {
       base.DrawCustomText(renderer, w, h);
 
-      Renderer r = renderer;
-
       // Alpha runs from 0 at 180 ticks to 255 at 0, e.g. 90 ticks left gives about 127.
       if (fadeTicks >= 0)
       {
-        r.DrawSprite(plain, new Rectangle(0, 0, ApplicationMgr.Instance.Resolution.ScreenWidth, ApplicationMgr.Instance.Resolution.ScreenHeight),
+        renderer.DrawSprite(plain, new Rectangle(0, 0, ApplicationMgr.Instance.Resolution.ScreenWidth, ApplicationMgr.Instance.Resolution.ScreenHeight),
           new Color(0,0,0,(byte)(255f * (1f-((float)fadeTicks / 180f)))), ApplicationMgr.Instance.Resolution, false);
       }
     }

@@ -28,9 +28,7 @@ namespace ForgottenSky
 
       pistRecall.OnTrip += new EventHandler(pistRecall_OnTrip);
 
-      string name = "Journal1";
-      string[] data = new string[] { "Does the surface\neven exist?", "...what if I'm\nwrong?" };
-      SetJournalText(name, data);
+      SetJournalText("Journal1", new string[] { "Does the surface\neven exist?", "...what if I'm\nwrong?" });
     }
 
     void pistRecall_OnTrip(object sender, EventArgs e)

@@ -11,9 +11,7 @@ namespace ForgottenSky
       base.Begin();
 
       // Each array entry is shown as one journal page; \n splits lines within it.
-      string name = "Journal1";
-      string[] data = new string[] { "Do you even\nremember me?", "Do you curse\nmy name?", "My arm...\nbroken...\n", "I can barely\nhold the rope now." };
-      SetJournalText(name, data);
+      SetJournalText("Journal1", new string[] { "Do you even\nremember me?", "Do you curse\nmy name?", "My arm...\nbroken...\n", "I can barely\nhold the rope now." });
     }
 
     public override void Update()
