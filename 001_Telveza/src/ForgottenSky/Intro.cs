@@ -36,8 +36,8 @@ namespace ForgottenSky
 		{
 			// This runs while a GamePerspective is current; it is saved here and passed to the
 			// dialog as the screen to return to.
-			GamePerspective p = ((ApplicationMgr.Instance.CurrentPerspective as GamePerspective));
-			Camera c = (p).Camera;
+			GamePerspective p = ApplicationMgr.Instance.CurrentPerspective as GamePerspective;
+			Camera c = p.Camera;
 
 			Vector2 start = Level.GetLayer("Gameplay").GetEntity("cambegin").Position;
 			Vector2 end = Level.GetLayer("Gameplay").GetEntity("camend").Position;
