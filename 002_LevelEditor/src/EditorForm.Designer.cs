@@ -7,16 +7,16 @@ namespace LevelEditor
         /// </summary>
         private System.ComponentModel.IContainer components = null;
 
-        private System.Windows.Forms.MenuStrip menuStrip1;
+        private System.Windows.Forms.MenuStrip menuStrip;
         private System.Windows.Forms.ToolStripMenuItem fileToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem helpToolStripMenuItem;
         private System.Windows.Forms.SplitContainer splitContainer;
-        private System.Windows.Forms.ToolStrip toolStrip1;
+        private System.Windows.Forms.ToolStrip toolStrip;
         private System.Windows.Forms.ToolStripMenuItem openLevelToolStripMenuItem;
-        private System.Windows.Forms.ToolStripSeparator toolStripMenuItem1;
+        private System.Windows.Forms.ToolStripSeparator saveSeparator;
         private System.Windows.Forms.ToolStripMenuItem saveToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem saveAsToolStripMenuItem;
-        private System.Windows.Forms.ToolStripSeparator toolStripMenuItem2;
+        private System.Windows.Forms.ToolStripSeparator exitSeparator;
         private System.Windows.Forms.ToolStripMenuItem exitToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem aboutToolStripMenuItem;
         private System.Windows.Forms.ToolStripButton grabButton;
@@ -24,9 +24,9 @@ namespace LevelEditor
         private System.Windows.Forms.ToolStripButton navButton;
         private LevelEditorPanels.DrawPanel drawPanel;
         private System.Windows.Forms.ToolStripMenuItem newToolStripMenuItem;
-        private System.Windows.Forms.TabControl tabControl1;
+        private System.Windows.Forms.TabControl tabControl;
         private System.Windows.Forms.TabPage layerPage;
-        private System.Windows.Forms.Label label6;
+        private System.Windows.Forms.Label inactiveLayersLabel;
         private System.Windows.Forms.ComboBox inactiveLayerView;
         private System.Windows.Forms.Button renameLayerButton;
         private System.Windows.Forms.Button deleteLayerButton;
@@ -36,28 +36,28 @@ namespace LevelEditor
         private System.Windows.Forms.ListBox layerListBox;
         public System.Windows.Forms.TabPage brushPage;
         private LevelEditorPanels.DrawPanel brushPanel;
-        private System.Windows.Forms.Label label2;
+        private System.Windows.Forms.Label brushLabel;
         private System.Windows.Forms.ListBox brushBox;
-        private System.Windows.Forms.Label label1;
+        private System.Windows.Forms.Label brushTypeLabel;
         private System.Windows.Forms.ComboBox brushTypeBox;
         private System.Windows.Forms.TabPage entityPage;
         private LevelEditorPanels.DrawPanel entityPanel;
-        private System.Windows.Forms.Label label5;
+        private System.Windows.Forms.Label entityTypeLabel;
         private System.Windows.Forms.ListBox entityTypeBox;
-        private System.Windows.Forms.Label label4;
+        private System.Windows.Forms.Label entityClassLabel;
         private System.Windows.Forms.ComboBox entityClassBox;
-        private System.Windows.Forms.Label label3;
+        private System.Windows.Forms.Label parallaxLabel;
         private System.Windows.Forms.TrackBar parallaxSlider;
-        private System.Windows.Forms.Label label9;
-        private System.Windows.Forms.Label label8;
-        private System.Windows.Forms.Label label7;
+        private System.Windows.Forms.Label parallaxMidLabel;
+        private System.Windows.Forms.Label parallaxMaxLabel;
+        private System.Windows.Forms.Label parallaxMinLabel;
         private System.Windows.Forms.Button entityEditButton;
         private System.Windows.Forms.ToolStripMenuItem editToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem propertiesToolStripMenuItem;
         private System.Windows.Forms.CheckBox postProcessCheck;
         private System.Windows.Forms.ToolStripMenuItem copyToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem pasteToolStripMenuItem;
-        private System.Windows.Forms.ToolStripSeparator toolStripMenuItem3;
+        private System.Windows.Forms.ToolStripSeparator propertiesSeparator;
         private System.Windows.Forms.ToolStripMenuItem cutToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem duplicateToolStripMenuItem;
         private System.Windows.Forms.Panel layerTintPanel;
@@ -84,35 +84,35 @@ namespace LevelEditor
         /// </summary>
         private void InitializeComponent()
         {
-            this.menuStrip1 = new System.Windows.Forms.MenuStrip();
+            this.menuStrip = new System.Windows.Forms.MenuStrip();
             this.fileToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.newToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.openLevelToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.toolStripMenuItem1 = new System.Windows.Forms.ToolStripSeparator();
+            this.saveSeparator = new System.Windows.Forms.ToolStripSeparator();
             this.saveToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.saveAsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.toolStripMenuItem2 = new System.Windows.Forms.ToolStripSeparator();
+            this.exitSeparator = new System.Windows.Forms.ToolStripSeparator();
             this.exitToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.editToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.cutToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.copyToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.pasteToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.duplicateToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.toolStripMenuItem3 = new System.Windows.Forms.ToolStripSeparator();
+            this.propertiesSeparator = new System.Windows.Forms.ToolStripSeparator();
             this.propertiesToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.helpToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.aboutToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.splitContainer = new System.Windows.Forms.SplitContainer();
-            this.tabControl1 = new System.Windows.Forms.TabControl();
+            this.tabControl = new System.Windows.Forms.TabControl();
             this.layerPage = new System.Windows.Forms.TabPage();
             this.layerTintPanel = new System.Windows.Forms.Panel();
             this.postProcessCheck = new System.Windows.Forms.CheckBox();
-            this.label9 = new System.Windows.Forms.Label();
-            this.label8 = new System.Windows.Forms.Label();
-            this.label7 = new System.Windows.Forms.Label();
-            this.label3 = new System.Windows.Forms.Label();
+            this.parallaxMidLabel = new System.Windows.Forms.Label();
+            this.parallaxMaxLabel = new System.Windows.Forms.Label();
+            this.parallaxMinLabel = new System.Windows.Forms.Label();
+            this.parallaxLabel = new System.Windows.Forms.Label();
             this.parallaxSlider = new System.Windows.Forms.TrackBar();
-            this.label6 = new System.Windows.Forms.Label();
+            this.inactiveLayersLabel = new System.Windows.Forms.Label();
             this.inactiveLayerView = new System.Windows.Forms.ComboBox();
             this.renameLayerButton = new System.Windows.Forms.Button();
             this.deleteLayerButton = new System.Windows.Forms.Button();
@@ -122,56 +122,56 @@ namespace LevelEditor
             this.layerListBox = new System.Windows.Forms.ListBox();
             this.brushPage = new System.Windows.Forms.TabPage();
             this.brushPanel = new LevelEditorPanels.DrawPanel();
-            this.label2 = new System.Windows.Forms.Label();
+            this.brushLabel = new System.Windows.Forms.Label();
             this.brushBox = new System.Windows.Forms.ListBox();
-            this.label1 = new System.Windows.Forms.Label();
+            this.brushTypeLabel = new System.Windows.Forms.Label();
             this.brushTypeBox = new System.Windows.Forms.ComboBox();
             this.entityPage = new System.Windows.Forms.TabPage();
             this.entityEditButton = new System.Windows.Forms.Button();
-            this.label5 = new System.Windows.Forms.Label();
+            this.entityTypeLabel = new System.Windows.Forms.Label();
             this.entityPanel = new LevelEditorPanels.DrawPanel();
             this.entityTypeBox = new System.Windows.Forms.ListBox();
-            this.label4 = new System.Windows.Forms.Label();
+            this.entityClassLabel = new System.Windows.Forms.Label();
             this.entityClassBox = new System.Windows.Forms.ComboBox();
             this.drawPanel = new LevelEditorPanels.DrawPanel();
-            this.toolStrip1 = new System.Windows.Forms.ToolStrip();
+            this.toolStrip = new System.Windows.Forms.ToolStrip();
             this.navButton = new System.Windows.Forms.ToolStripButton();
             this.grabButton = new System.Windows.Forms.ToolStripButton();
             this.selectButton = new System.Windows.Forms.ToolStripButton();
             this.layerTintButton = new System.Windows.Forms.Button();
-            this.menuStrip1.SuspendLayout();
+            this.menuStrip.SuspendLayout();
             this.splitContainer.Panel1.SuspendLayout();
             this.splitContainer.Panel2.SuspendLayout();
             this.splitContainer.SuspendLayout();
-            this.tabControl1.SuspendLayout();
+            this.tabControl.SuspendLayout();
             this.layerPage.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.parallaxSlider)).BeginInit();
             this.brushPage.SuspendLayout();
             this.entityPage.SuspendLayout();
-            this.toolStrip1.SuspendLayout();
+            this.toolStrip.SuspendLayout();
             this.SuspendLayout();
             // 
-            // menuStrip1
+            // menuStrip
             // 
-            this.menuStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.menuStrip.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.fileToolStripMenuItem,
             this.editToolStripMenuItem,
             this.helpToolStripMenuItem});
-            this.menuStrip1.Location = new System.Drawing.Point(0, 0);
-            this.menuStrip1.Name = "menuStrip1";
-            this.menuStrip1.Size = new System.Drawing.Size(1013, 24);
-            this.menuStrip1.TabIndex = 0;
-            this.menuStrip1.Text = "menuStrip1";
+            this.menuStrip.Location = new System.Drawing.Point(0, 0);
+            this.menuStrip.Name = "menuStrip";
+            this.menuStrip.Size = new System.Drawing.Size(1013, 24);
+            this.menuStrip.TabIndex = 0;
+            this.menuStrip.Text = "menuStrip1";
             // 
             // fileToolStripMenuItem
             // 
             this.fileToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.newToolStripMenuItem,
             this.openLevelToolStripMenuItem,
-            this.toolStripMenuItem1,
+            this.saveSeparator,
             this.saveToolStripMenuItem,
             this.saveAsToolStripMenuItem,
-            this.toolStripMenuItem2,
+            this.exitSeparator,
             this.exitToolStripMenuItem});
             this.fileToolStripMenuItem.Name = "fileToolStripMenuItem";
             this.fileToolStripMenuItem.Size = new System.Drawing.Size(37, 20);
@@ -190,10 +190,10 @@ namespace LevelEditor
             this.openLevelToolStripMenuItem.Size = new System.Drawing.Size(123, 22);
             this.openLevelToolStripMenuItem.Text = "Open...";
             // 
-            // toolStripMenuItem1
+            // saveSeparator
             // 
-            this.toolStripMenuItem1.Name = "toolStripMenuItem1";
-            this.toolStripMenuItem1.Size = new System.Drawing.Size(120, 6);
+            this.saveSeparator.Name = "saveSeparator";
+            this.saveSeparator.Size = new System.Drawing.Size(120, 6);
             // 
             // saveToolStripMenuItem
             // 
@@ -207,10 +207,10 @@ namespace LevelEditor
             this.saveAsToolStripMenuItem.Size = new System.Drawing.Size(123, 22);
             this.saveAsToolStripMenuItem.Text = "Save As...";
             // 
-            // toolStripMenuItem2
+            // exitSeparator
             // 
-            this.toolStripMenuItem2.Name = "toolStripMenuItem2";
-            this.toolStripMenuItem2.Size = new System.Drawing.Size(120, 6);
+            this.exitSeparator.Name = "exitSeparator";
+            this.exitSeparator.Size = new System.Drawing.Size(120, 6);
             // 
             // exitToolStripMenuItem
             // 
@@ -225,7 +225,7 @@ namespace LevelEditor
             this.copyToolStripMenuItem,
             this.pasteToolStripMenuItem,
             this.duplicateToolStripMenuItem,
-            this.toolStripMenuItem3,
+            this.propertiesSeparator,
             this.propertiesToolStripMenuItem});
             this.editToolStripMenuItem.Name = "editToolStripMenuItem";
             this.editToolStripMenuItem.Size = new System.Drawing.Size(39, 20);
@@ -255,10 +255,10 @@ namespace LevelEditor
             this.duplicateToolStripMenuItem.Size = new System.Drawing.Size(171, 22);
             this.duplicateToolStripMenuItem.Text = "Duplicate     Ctrl-D";
             // 
-            // toolStripMenuItem3
+            // propertiesSeparator
             // 
-            this.toolStripMenuItem3.Name = "toolStripMenuItem3";
-            this.toolStripMenuItem3.Size = new System.Drawing.Size(168, 6);
+            this.propertiesSeparator.Name = "propertiesSeparator";
+            this.propertiesSeparator.Size = new System.Drawing.Size(168, 6);
             // 
             // propertiesToolStripMenuItem
             // 
@@ -291,29 +291,29 @@ namespace LevelEditor
             // 
             // splitContainer.Panel1
             // 
-            this.splitContainer.Panel1.Controls.Add(this.tabControl1);
+            this.splitContainer.Panel1.Controls.Add(this.tabControl);
             // 
             // splitContainer.Panel2
             // 
             this.splitContainer.Panel2.Controls.Add(this.drawPanel);
-            this.splitContainer.Panel2.Controls.Add(this.toolStrip1);
+            this.splitContainer.Panel2.Controls.Add(this.toolStrip);
             this.splitContainer.Size = new System.Drawing.Size(1013, 564);
             this.splitContainer.SplitterDistance = 300;
             this.splitContainer.TabIndex = 1;
             // 
-            // tabControl1
+            // tabControl
             // 
-            this.tabControl1.Controls.Add(this.layerPage);
-            this.tabControl1.Controls.Add(this.brushPage);
-            this.tabControl1.Controls.Add(this.entityPage);
-            this.tabControl1.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.tabControl1.ItemSize = new System.Drawing.Size(9, 22);
-            this.tabControl1.Location = new System.Drawing.Point(0, 0);
-            this.tabControl1.Multiline = true;
-            this.tabControl1.Name = "tabControl1";
-            this.tabControl1.SelectedIndex = 0;
-            this.tabControl1.Size = new System.Drawing.Size(300, 564);
-            this.tabControl1.TabIndex = 0;
+            this.tabControl.Controls.Add(this.layerPage);
+            this.tabControl.Controls.Add(this.brushPage);
+            this.tabControl.Controls.Add(this.entityPage);
+            this.tabControl.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.tabControl.ItemSize = new System.Drawing.Size(9, 22);
+            this.tabControl.Location = new System.Drawing.Point(0, 0);
+            this.tabControl.Multiline = true;
+            this.tabControl.Name = "tabControl";
+            this.tabControl.SelectedIndex = 0;
+            this.tabControl.Size = new System.Drawing.Size(300, 564);
+            this.tabControl.TabIndex = 0;
             // 
             // layerPage
             // 
@@ -321,12 +321,12 @@ namespace LevelEditor
             this.layerPage.Controls.Add(this.layerTintButton);
             this.layerPage.Controls.Add(this.layerTintPanel);
             this.layerPage.Controls.Add(this.postProcessCheck);
-            this.layerPage.Controls.Add(this.label9);
-            this.layerPage.Controls.Add(this.label8);
-            this.layerPage.Controls.Add(this.label7);
-            this.layerPage.Controls.Add(this.label3);
+            this.layerPage.Controls.Add(this.parallaxMidLabel);
+            this.layerPage.Controls.Add(this.parallaxMaxLabel);
+            this.layerPage.Controls.Add(this.parallaxMinLabel);
+            this.layerPage.Controls.Add(this.parallaxLabel);
             this.layerPage.Controls.Add(this.parallaxSlider);
-            this.layerPage.Controls.Add(this.label6);
+            this.layerPage.Controls.Add(this.inactiveLayersLabel);
             this.layerPage.Controls.Add(this.inactiveLayerView);
             this.layerPage.Controls.Add(this.renameLayerButton);
             this.layerPage.Controls.Add(this.deleteLayerButton);
@@ -360,41 +360,41 @@ namespace LevelEditor
             this.postProcessCheck.UseVisualStyleBackColor = true;
             this.postProcessCheck.CheckedChanged += new System.EventHandler(this.postProcessCheck_CheckedChanged);
             // 
-            // label9
+            // parallaxMidLabel
             // 
-            this.label9.AutoSize = true;
-            this.label9.Location = new System.Drawing.Point(141, 249);
-            this.label9.Name = "label9";
-            this.label9.Size = new System.Drawing.Size(13, 13);
-            this.label9.TabIndex = 13;
-            this.label9.Text = "1";
+            this.parallaxMidLabel.AutoSize = true;
+            this.parallaxMidLabel.Location = new System.Drawing.Point(141, 249);
+            this.parallaxMidLabel.Name = "parallaxMidLabel";
+            this.parallaxMidLabel.Size = new System.Drawing.Size(13, 13);
+            this.parallaxMidLabel.TabIndex = 13;
+            this.parallaxMidLabel.Text = "1";
             // 
-            // label8
+            // parallaxMaxLabel
             // 
-            this.label8.AutoSize = true;
-            this.label8.Location = new System.Drawing.Point(266, 249);
-            this.label8.Name = "label8";
-            this.label8.Size = new System.Drawing.Size(13, 13);
-            this.label8.TabIndex = 12;
-            this.label8.Text = "2";
+            this.parallaxMaxLabel.AutoSize = true;
+            this.parallaxMaxLabel.Location = new System.Drawing.Point(266, 249);
+            this.parallaxMaxLabel.Name = "parallaxMaxLabel";
+            this.parallaxMaxLabel.Size = new System.Drawing.Size(13, 13);
+            this.parallaxMaxLabel.TabIndex = 12;
+            this.parallaxMaxLabel.Text = "2";
             // 
-            // label7
+            // parallaxMinLabel
             // 
-            this.label7.AutoSize = true;
-            this.label7.Location = new System.Drawing.Point(15, 249);
-            this.label7.Name = "label7";
-            this.label7.Size = new System.Drawing.Size(13, 13);
-            this.label7.TabIndex = 11;
-            this.label7.Text = "0";
+            this.parallaxMinLabel.AutoSize = true;
+            this.parallaxMinLabel.Location = new System.Drawing.Point(15, 249);
+            this.parallaxMinLabel.Name = "parallaxMinLabel";
+            this.parallaxMinLabel.Size = new System.Drawing.Size(13, 13);
+            this.parallaxMinLabel.TabIndex = 11;
+            this.parallaxMinLabel.Text = "0";
             // 
-            // label3
+            // parallaxLabel
             // 
-            this.label3.AutoSize = true;
-            this.label3.Location = new System.Drawing.Point(8, 189);
-            this.label3.Name = "label3";
-            this.label3.Size = new System.Drawing.Size(44, 13);
-            this.label3.TabIndex = 10;
-            this.label3.Text = "Parallax";
+            this.parallaxLabel.AutoSize = true;
+            this.parallaxLabel.Location = new System.Drawing.Point(8, 189);
+            this.parallaxLabel.Name = "parallaxLabel";
+            this.parallaxLabel.Size = new System.Drawing.Size(44, 13);
+            this.parallaxLabel.TabIndex = 10;
+            this.parallaxLabel.Text = "Parallax";
             // 
             // parallaxSlider
             // 
@@ -407,14 +407,14 @@ namespace LevelEditor
             this.parallaxSlider.TickFrequency = 10;
             this.parallaxSlider.Scroll += new System.EventHandler(this.parallaxSlider_Scroll);
             // 
-            // label6
+            // inactiveLayersLabel
             // 
-            this.label6.AutoSize = true;
-            this.label6.Location = new System.Drawing.Point(15, 364);
-            this.label6.Name = "label6";
-            this.label6.Size = new System.Drawing.Size(79, 13);
-            this.label6.TabIndex = 8;
-            this.label6.Text = "Inactive Layers";
+            this.inactiveLayersLabel.AutoSize = true;
+            this.inactiveLayersLabel.Location = new System.Drawing.Point(15, 364);
+            this.inactiveLayersLabel.Name = "inactiveLayersLabel";
+            this.inactiveLayersLabel.Size = new System.Drawing.Size(79, 13);
+            this.inactiveLayersLabel.TabIndex = 8;
+            this.inactiveLayersLabel.Text = "Inactive Layers";
             // 
             // inactiveLayerView
             // 
@@ -491,9 +491,9 @@ namespace LevelEditor
             // brushPage
             // 
             this.brushPage.Controls.Add(this.brushPanel);
-            this.brushPage.Controls.Add(this.label2);
+            this.brushPage.Controls.Add(this.brushLabel);
             this.brushPage.Controls.Add(this.brushBox);
-            this.brushPage.Controls.Add(this.label1);
+            this.brushPage.Controls.Add(this.brushTypeLabel);
             this.brushPage.Controls.Add(this.brushTypeBox);
             this.brushPage.Location = new System.Drawing.Point(4, 26);
             this.brushPage.Name = "brushPage";
@@ -511,14 +511,14 @@ namespace LevelEditor
             this.brushPanel.Size = new System.Drawing.Size(275, 192);
             this.brushPanel.TabIndex = 4;
             // 
-            // label2
+            // brushLabel
             // 
-            this.label2.AutoSize = true;
-            this.label2.Location = new System.Drawing.Point(8, 66);
-            this.label2.Name = "label2";
-            this.label2.Size = new System.Drawing.Size(34, 13);
-            this.label2.TabIndex = 3;
-            this.label2.Text = "Brush";
+            this.brushLabel.AutoSize = true;
+            this.brushLabel.Location = new System.Drawing.Point(8, 66);
+            this.brushLabel.Name = "brushLabel";
+            this.brushLabel.Size = new System.Drawing.Size(34, 13);
+            this.brushLabel.TabIndex = 3;
+            this.brushLabel.Text = "Brush";
             // 
             // brushBox
             // 
@@ -529,14 +529,14 @@ namespace LevelEditor
             this.brushBox.Size = new System.Drawing.Size(275, 121);
             this.brushBox.TabIndex = 2;
             // 
-            // label1
+            // brushTypeLabel
             // 
-            this.label1.AutoSize = true;
-            this.label1.Location = new System.Drawing.Point(8, 11);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(61, 13);
-            this.label1.TabIndex = 1;
-            this.label1.Text = "Brush Type";
+            this.brushTypeLabel.AutoSize = true;
+            this.brushTypeLabel.Location = new System.Drawing.Point(8, 11);
+            this.brushTypeLabel.Name = "brushTypeLabel";
+            this.brushTypeLabel.Size = new System.Drawing.Size(61, 13);
+            this.brushTypeLabel.TabIndex = 1;
+            this.brushTypeLabel.Text = "Brush Type";
             // 
             // brushTypeBox
             // 
@@ -549,10 +549,10 @@ namespace LevelEditor
             // entityPage
             // 
             this.entityPage.Controls.Add(this.entityEditButton);
-            this.entityPage.Controls.Add(this.label5);
+            this.entityPage.Controls.Add(this.entityTypeLabel);
             this.entityPage.Controls.Add(this.entityPanel);
             this.entityPage.Controls.Add(this.entityTypeBox);
-            this.entityPage.Controls.Add(this.label4);
+            this.entityPage.Controls.Add(this.entityClassLabel);
             this.entityPage.Controls.Add(this.entityClassBox);
             this.entityPage.Location = new System.Drawing.Point(4, 26);
             this.entityPage.Name = "entityPage";
@@ -571,14 +571,14 @@ namespace LevelEditor
             this.entityEditButton.UseVisualStyleBackColor = true;
             this.entityEditButton.Click += new System.EventHandler(this.entityEditButton_Click);
             // 
-            // label5
+            // entityTypeLabel
             // 
-            this.label5.AutoSize = true;
-            this.label5.Location = new System.Drawing.Point(8, 66);
-            this.label5.Name = "label5";
-            this.label5.Size = new System.Drawing.Size(60, 13);
-            this.label5.TabIndex = 6;
-            this.label5.Text = "Entity Type";
+            this.entityTypeLabel.AutoSize = true;
+            this.entityTypeLabel.Location = new System.Drawing.Point(8, 66);
+            this.entityTypeLabel.Name = "entityTypeLabel";
+            this.entityTypeLabel.Size = new System.Drawing.Size(60, 13);
+            this.entityTypeLabel.TabIndex = 6;
+            this.entityTypeLabel.Text = "Entity Type";
             // 
             // entityPanel
             // 
@@ -597,14 +597,14 @@ namespace LevelEditor
             this.entityTypeBox.Size = new System.Drawing.Size(275, 121);
             this.entityTypeBox.TabIndex = 5;
             // 
-            // label4
+            // entityClassLabel
             // 
-            this.label4.AutoSize = true;
-            this.label4.Location = new System.Drawing.Point(8, 11);
-            this.label4.Name = "label4";
-            this.label4.Size = new System.Drawing.Size(61, 13);
-            this.label4.TabIndex = 3;
-            this.label4.Text = "Entity Class";
+            this.entityClassLabel.AutoSize = true;
+            this.entityClassLabel.Location = new System.Drawing.Point(8, 11);
+            this.entityClassLabel.Name = "entityClassLabel";
+            this.entityClassLabel.Size = new System.Drawing.Size(61, 13);
+            this.entityClassLabel.TabIndex = 3;
+            this.entityClassLabel.Text = "Entity Class";
             // 
             // entityClassBox
             // 
@@ -624,19 +624,19 @@ namespace LevelEditor
             this.drawPanel.Size = new System.Drawing.Size(709, 529);
             this.drawPanel.TabIndex = 1;
             // 
-            // toolStrip1
+            // toolStrip
             // 
-            this.toolStrip1.GripStyle = System.Windows.Forms.ToolStripGripStyle.Hidden;
-            this.toolStrip1.ImageScalingSize = new System.Drawing.Size(32, 27);
-            this.toolStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.toolStrip.GripStyle = System.Windows.Forms.ToolStripGripStyle.Hidden;
+            this.toolStrip.ImageScalingSize = new System.Drawing.Size(32, 27);
+            this.toolStrip.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.navButton,
             this.grabButton,
             this.selectButton});
-            this.toolStrip1.Location = new System.Drawing.Point(0, 0);
-            this.toolStrip1.Name = "toolStrip1";
-            this.toolStrip1.Size = new System.Drawing.Size(709, 35);
-            this.toolStrip1.TabIndex = 0;
-            this.toolStrip1.Text = "toolStrip1";
+            this.toolStrip.Location = new System.Drawing.Point(0, 0);
+            this.toolStrip.Name = "toolStrip";
+            this.toolStrip.Size = new System.Drawing.Size(709, 35);
+            this.toolStrip.TabIndex = 0;
+            this.toolStrip.Text = "toolStrip1";
             // 
             // navButton
             // 
@@ -681,18 +681,18 @@ namespace LevelEditor
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(1013, 588);
             this.Controls.Add(this.splitContainer);
-            this.Controls.Add(this.menuStrip1);
-            this.MainMenuStrip = this.menuStrip1;
+            this.Controls.Add(this.menuStrip);
+            this.MainMenuStrip = this.menuStrip;
             this.MaximumSize = new System.Drawing.Size(1600, 1200);
             this.Name = "EditorForm";
             this.Text = TITLE;
-            this.menuStrip1.ResumeLayout(false);
-            this.menuStrip1.PerformLayout();
+            this.menuStrip.ResumeLayout(false);
+            this.menuStrip.PerformLayout();
             this.splitContainer.Panel1.ResumeLayout(false);
             this.splitContainer.Panel2.ResumeLayout(false);
             this.splitContainer.Panel2.PerformLayout();
             this.splitContainer.ResumeLayout(false);
-            this.tabControl1.ResumeLayout(false);
+            this.tabControl.ResumeLayout(false);
             this.layerPage.ResumeLayout(false);
             this.layerPage.PerformLayout();
             ((System.ComponentModel.ISupportInitialize)(this.parallaxSlider)).EndInit();
@@ -700,8 +700,8 @@ namespace LevelEditor
             this.brushPage.PerformLayout();
             this.entityPage.ResumeLayout(false);
             this.entityPage.PerformLayout();
-            this.toolStrip1.ResumeLayout(false);
-            this.toolStrip1.PerformLayout();
+            this.toolStrip.ResumeLayout(false);
+            this.toolStrip.PerformLayout();
             this.ResumeLayout(false);
             this.PerformLayout();
 
