@@ -1225,15 +1225,15 @@ namespace LevelEditor
             if (entityClassBox.SelectedIndex >= 0 && entityTypeBox.SelectedIndex >= 0)
             {
                 Type selection = entities[entityClassBox.SelectedItem as string][entityTypeBox.SelectedIndex];
-                Entity obj = CreateEntity(selection);
-                obj.Position = Vector2.Zero;
+                Entity entity = CreateEntity(selection);
+                entity.Position = Vector2.Zero;
 
                 Camera boxCamera = new Camera(new Resolution(entityPanel.Width, entityPanel.Height));
                 boxCamera.Position = Vector2.Zero;
                 boxCamera.Zoom = 4;
 
                 renderer.BeginLayer(true);
-                obj.Draw(renderer, boxCamera, 1.0f, new Color(255, 255, 255));
+                entity.Draw(renderer, boxCamera, 1.0f, new Color(255, 255, 255));
                 renderer.EndLayer();
             }
 
