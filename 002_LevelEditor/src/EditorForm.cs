@@ -146,7 +146,7 @@ namespace LevelEditor
 
         private void InitializeTelveza()
         {
-            ApplicationMgr.Instance.Initialize(device, content, drawPanel.Width, drawPanel.Height, true, 16.666666f);
+            ApplicationMgr.Instance.Initialize(device, content, drawPanel.Width, drawPanel.Height, true, Simulator.TARGET);
             ApplicationMgr.Instance.LoadScriptAssembly("ForgottenSky.dll");
             ApplicationMgr.Instance.LoadUpdaters();
             ApplicationMgr.Instance.LoadContent();
