@@ -47,8 +47,8 @@ namespace LevelEditor
             // = 3 columns.
             int yCount = 1 + (int)(Math.Abs(start.Y - end.Y) / (2 * prototype.Origin.Y));
 
-            float xMin = (float)Math.Min(start.X, end.X);
-            float yMin = (float)Math.Min(start.Y, end.Y);
+            float xMin = Math.Min(start.X, end.X);
+            float yMin = Math.Min(start.Y, end.Y);
 
             // Find all the other brushes in the range.
             List<Brush> overlap = new List<Brush>();

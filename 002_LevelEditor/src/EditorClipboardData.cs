@@ -65,7 +65,7 @@ namespace LevelEditor
 				// order differs from the original list.
 				foreach (Brush brush in brushes)
 				{
-					entities.Add(brush as Entity);
+					entities.Add(brush);
 				}
 			}
 		}
