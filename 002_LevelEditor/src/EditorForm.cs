@@ -146,7 +146,7 @@ namespace LevelEditor
 
         private void InitializeTelveza()
         {
-            ApplicationMgr.Instance.Initialize(device, content, drawPanel.Width, drawPanel.Height, true, 16.666666f);
+            ApplicationMgr.Instance.Initialize(device, content, drawPanel.Width, drawPanel.Height, true, Simulator.TARGET);
             ApplicationMgr.Instance.LoadScriptAssembly("ForgottenSky.dll");
             ApplicationMgr.Instance.LoadUpdaters();
             ApplicationMgr.Instance.LoadContent();
@@ -1225,15 +1225,15 @@ namespace LevelEditor
             if (entityClassBox.SelectedIndex >= 0 && entityTypeBox.SelectedIndex >= 0)
             {
                 Type selection = entities[entityClassBox.SelectedItem as string][entityTypeBox.SelectedIndex];
-                Entity obj = CreateEntity(selection);
-                obj.Position = Vector2.Zero;
+                Entity entity = CreateEntity(selection);
+                entity.Position = Vector2.Zero;
 
                 Camera boxCamera = new Camera(new Resolution(entityPanel.Width, entityPanel.Height));
                 boxCamera.Position = Vector2.Zero;
                 boxCamera.Zoom = 4;
 
                 renderer.BeginLayer(true);
-                obj.Draw(renderer, boxCamera, 1.0f, new Color(255, 255, 255));
+                entity.Draw(renderer, boxCamera, 1.0f, new Color(255, 255, 255));
                 renderer.EndLayer();
             }
 
