@@ -152,7 +152,7 @@ namespace Telveza.Gameplay
             // recoil after each shot.
             if (currentCooldown == 0)
             {
-                gunRotation = AIUtils.TurretAim(goalGunRotation, this.gunRotation, 0.025f);
+                gunRotation = AIUtils.TurretAim(goalGunRotation, this.gunRotation, Turret.GUN_ROTATION_SPEED);
             }
 
             currentCooldown = Math.Max(currentCooldown - 1, 0);
@@ -215,8 +215,8 @@ namespace Telveza.Gameplay
                             curShot = shootsRockets ? new Rocket(this) : new Bullet(this);
                             // Spawns the shot past the barrel tip so it does not hit the turret
                             // itself.
-                            curShot.Position = shootPos + (gunSprite.Width / 2 +  60) * sightPos;
-                            curShot.Velocity = (shootsRockets ? 200f : 400f) * sightPos;
+                            curShot.Position = shootPos + (gunSprite.Width / 2 +  Turret.GUN_ORIGIN) * sightPos;
+                            curShot.Velocity = (shootsRockets ? Turret.MUZZLE_VELOCITY_ROCKETS : Turret.MUZZLE_VELOCITY) * sightPos;
                             Layer.AddEntity(curShot);
 
                             this.currentCooldown = this.cooldown;
@@ -331,13 +331,13 @@ namespace Telveza.Gameplay
         {
             // Shows the firing frame for the first 10 frames of cooldown; rocket turrets use the
             // next two frames of the sheet.
-            int frame = (currentCooldown > (cooldown - 10)) ? 3 : 2; //Firing guy
+            int frame = (currentCooldown > (cooldown - Turret.MUZZLE_FLASH_TICKS)) ? 3 : 2; //Firing guy
             // Recoil: with cooldown 60, currentCooldown 50 gives ratio 1 and offset 40, and it
             // eases back to 60 as cooldown runs out.
-            float afterKick = MathHelper.Lerp(60, 40, Math.Min(1, (float)currentCooldown / (cooldown - 10)));
+            float afterKick = MathHelper.Lerp(Turret.GUN_ORIGIN, Turret.GUN_ORIGIN_MIN, Math.Min(1, (float)currentCooldown / (cooldown - Turret.MUZZLE_FLASH_TICKS)));
             renderer.DrawSprite(gunSprite, this.position, tint, gunRotation,
                                 gunSprite.Origin - new Vector2(afterKick, 0), 1f,
-                                SpriteEffects.None, 0, frame + (shootsRockets ? 2 : 0), camera, parallax, false);
+                                SpriteEffects.None, 0, frame + (shootsRockets ? Turret.ROCKET_FRAME_OFFSET : 0), camera, parallax, false);
 
             renderer.DrawSprite(baseSprite, this.position, tint, rotation,
                                 baseSprite.Origin, 1f, SpriteEffects.None, 0, BASE_FRAME, camera, parallax, false);
