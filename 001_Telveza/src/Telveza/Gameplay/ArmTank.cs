@@ -393,8 +393,7 @@ namespace Telveza.Gameplay
                 {
                     Gib g = new Gib(GibType.GrinderGibs, i % 3);
                     g.Position += position;
-                    // Scales gib speed by BASE_ARM_OFFSET (40).
-                    g.AttackableBody.LinearVelocity *= BASE_ARM_OFFSET;
+                    g.AttackableBody.LinearVelocity *= 40.0f;
                     Layer.AddEntity(g);
                 }
                 Kill(attacker);
