@@ -387,7 +387,7 @@ namespace Telveza.Gameplay
 
         #endregion
 
-        #region IAttackableEntity Members
+        #region IPlayerAttackable Members
 
         public Body AttackableBody
         {

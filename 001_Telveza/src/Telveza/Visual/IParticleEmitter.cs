@@ -8,6 +8,6 @@ namespace Telveza.Visual
         void Update(float dtMillis);
 
         bool CanEmit { get; }
-        void Emit(ref Particle partcle);
+        void Emit(ref Particle particle);
     }
 }
