@@ -124,11 +124,11 @@ namespace Telveza.Visual
         {
             // The two layers scroll at different rates so their distortion patterns do not line
             // up.
-            Vector2 per = new Vector2(0, -2.143f);
-            Vector2 per2 = new Vector2(0, -1.0f);
+            Vector2 vel1 = new Vector2(0, -2.143f);
+            Vector2 vel2 = new Vector2(0, -1.0f);
 
-            textureOffset1 += per * ApplicationMgr.Instance.DT / 1000;
-            textureOffset2 += per2 * ApplicationMgr.Instance.DT / 1000;
+            textureOffset1 += vel1 * ApplicationMgr.Instance.DT / 1000;
+            textureOffset2 += vel2 * ApplicationMgr.Instance.DT / 1000;
         }
     }
 }
